@@ -1,0 +1,81 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class InitSetting : MonoBehaviour
+{
+    void Awake()
+    {
+        // The network setup must come first, because the startup screen and the activation query
+        // below depend on it.
+        selsatra.SystemNetwork.Init("game", selsatra.NetworkType.WebEnvironment, default(Color));
+        selsatra.StartUpCanvas.Instance.ShowStartUp(IsActive);
+        selsatra.SystemNetwork.Get3DActive(null, isAct =>
+        {
+            Debug.Log("StringEnum.token" + selsatra.StringEnum.token);
+            ProductInfo gameDataInfo = GameData.GetGameDataInfo();
+
+            SettingManager.InitSetting(new SettingReceiveInfo("game", selsatra.StringEnum.token));
+            MoSetting.Init(GameData.GetAppName(), gameDataInfo.iosurl, gameDataInfo.androidurl);
+        });
+    }
+
+    async void IsActive()
+    {
+        StartCoroutine(InitSDK());
+
+        //测试是否激活
+        Debug.Log("是否激活：");
+
+        // The first-run chooser appears unless both the mode and the privacy consent were stored
+        // earlier.
+        if (!PlayerPrefs.HasKey(Wait2LoadLobby.IS3DKEY) || !PlayerPrefs.HasKey(PrivacyPolicy.IsAcceptKey))
+        {
+            SceneManager.LoadScene("L2Choose");
+        }
+        else
+        {
+            Enter2MainScene();
+        }
+
+        // Resets timeScale in case an earlier settings panel left the game paused.
+        Time.timeScale = 1;
+        StartCoroutine(InitSDK());
+    }
+
+    /// <summary>
+    /// Loads the 3D display library and creates its game API on the current Android activity, one
+    /// second after launch.
+    /// </summary>
+    public IEnumerator InitSDK()
+    {
+        yield return new WaitForSeconds(1);
+
+        //创建3D对象
+        AndroidJavaObject ajcs3Df = new AndroidJavaObject("com.vstar3d.S3DApi.S3DApi");
+        AndroidJavaClass ajc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject jos = ajc.GetStatic<AndroidJavaObject>("currentActivity");
+
+        ajcs3Df.CallStatic("s3dLoad", jos);
+        ajcs3Df.Call("createGameApi", jos);
+
+        AndroidJavaClass ajcs3D = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject jos2 = ajcs3D.GetStatic<AndroidJavaObject>("currentActivity");
+        // The load and create steps are repeated here on the same activity object.
+        ajcs3Df.CallStatic("s3dLoad", jos);
+        ajcs3Df.Call("createGameApi", jos);
+    }
+    /// <summary>
+    /// Loads the scene at build index 2, so the build order must keep the main scene in that slot.
+    /// </summary>
+    public static void Enter2MainScene()
+    {
+        SceneManager.LoadScene(2);
+        Debug.Log("enter");
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+    }
+}
