@@ -8,7 +8,7 @@ public class InitSetting : MonoBehaviour
     {
         // The network setup must come first, because the startup screen and the activation query
         // below depend on it.
-        selsatra.SystemNetwork.Init("game", selsatra.NetworkType.WebEnvironment, default(Color));
+        selsatra.SystemNetwork.Init("game", selsatra.NetworkType.Formal, default(Color));
         selsatra.StartUpCanvas.Instance.ShowStartUp(IsActive);
         selsatra.SystemNetwork.Get3DActive(null, isAct =>
         {

@@ -139,7 +139,7 @@ public class MoSetting : MonoBehaviour
         }
         transform.Find("ver/VerBtn").GetComponent<Button>().onClick.AddListener(() =>
         {
-            selsatra.CanvasPageBase<selsatra.TipsPage>.Instance.SetCommomTip(selsatra.TipType.CommomLink, AndroidURL, IosURL);
+            selsatra.CanvasPageBase<selsatra.TipsPage>.Instance.SetCommomTip(selsatra.TipType.AppUpdate, AndroidURL, IosURL);
         });
 
         SetVer(Application.version);
@@ -166,7 +166,7 @@ public class MoSetting : MonoBehaviour
         {
             if (IsActive)
             {
-                selsatra.CanvasPageBase<selsatra.TipsPage>.Instance.SetCommomTip(selsatra.TipType.Tip, "该应用已经激活");
+                selsatra.CanvasPageBase<selsatra.TipsPage>.Instance.SetCommomTip(selsatra.TipType.Fade, "该应用已经激活");
             }
             else
             {

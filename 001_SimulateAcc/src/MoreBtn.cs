@@ -64,7 +64,7 @@ public class MoreBtn : MonoBehaviour
         ProductInfo gameDataInfo = GameData.GetGameDataInfo();
         if (selsatra.StringEnum.needUpdate)
         {
-            selsatra.CanvasPageBase<selsatra.TipsPage>.Instance.SetCommomTip(selsatra.TipType.CommomLink, gameDataInfo.androidurl, gameDataInfo.iosurl);
+            selsatra.CanvasPageBase<selsatra.TipsPage>.Instance.SetCommomTip(selsatra.TipType.AppUpdate, gameDataInfo.androidurl, gameDataInfo.iosurl);
         }
     }
 

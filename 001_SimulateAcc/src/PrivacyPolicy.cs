@@ -37,7 +37,7 @@ public class PrivacyPolicy : MonoBehaviour
         content = info.transform.Find("Image/Scroll View/Viewport/Text").GetComponent<Text>();
         contentStr = content.text;
 
-        ProductInfo gameDataInfo = GameData.GetGameDataInfo(ServiceBtn.GetAppName());
+        ProductInfo gameDataInfo = GameData.GetGameDataInfo(GameData.GetAppName());
         // Puts the product's name in place of the default game name in the policy text.
         contentStr = contentStr.Replace("3D隧道赛车", gameDataInfo.productName);
         content.text = contentStr;

@@ -5,7 +5,7 @@ public class UmengGameExample : MonoBehaviour
 {
     public static void StartAdd()
     {
-        string appName = ServiceBtn.GetAppName();
+        string appName = GameData.GetAppName();
         ProductInfo gameDataInfo = GameData.GetGameDataInfo(appName);
         if (gameDataInfo != null)
         {

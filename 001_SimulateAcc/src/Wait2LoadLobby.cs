@@ -39,7 +39,7 @@ public class Wait2LoadLobby : MonoBehaviour
     }
     IEnumerator Start()
     {
-        string appName = ServiceBtn.GetAppName();
+        string appName = GameData.GetAppName();
         // Analytics start only after the remote switch has been read, or after that read has
         // failed.
         yield return Get(appName);

@@ -226,7 +226,7 @@ namespace SimulateAcc
     {
         public static string getLoginURL()
         {
-            if (networkType == NetworkType.dev)
+            if (networkType == NetworkType.Dev)
             {
                 return loginURL_dev;
             }
@@ -238,7 +238,7 @@ namespace SimulateAcc
 
         public static string getlregisterURL()
         {
-            if (networkType == NetworkType.dev)
+            if (networkType == NetworkType.Dev)
             {
                 return registerUrl_dev;
             }
@@ -250,7 +250,7 @@ namespace SimulateAcc
 
         public static string getMoreAppURL()
         {
-            if (URLFactory.networkType == NetworkType.dev)
+            if (URLFactory.networkType == NetworkType.Dev)
             {
                 return getMoreURL_dev;
             }
@@ -265,7 +265,7 @@ namespace SimulateAcc
         static string registerUrl_dev = "https://appcommon.api.solnebex.net/api/sign/register";
         static string loginURL_dev = "https://appcommon.api.solnebex.net/api/sign/login";
 
-        public static NetworkType networkType = NetworkType.dev;
+        public static NetworkType networkType = NetworkType.Dev;
 
          static string getMoreURL = "https://appcommon.api.solnebex.com/api/more/app";
         static string getMoreURL_dev = "https://appcommon.api.solnebex.com/api/more/app";
