@@ -12,6 +12,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", DataPath);
+        Environment.SetEnvironmentVariable("OSS_FOLDER", Path.Combine(DataPath, "oss"));
         foreach (var name in new[] { "UNITY_BACKEND", "UNITY_SCREEN", "UNITY_APP_VERSION", "UNITY_PLATFORM", "UNITY_PHOTO", "UNITY_DEVICE_ID" })
             Environment.SetEnvironmentVariable(name, null);
         Engine.Reset();
