@@ -2,9 +2,10 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.Video;
 using Xunit;
 
-/// <summary>Jobs of the settings side that need neither views nor the backend: 17, 21 to 25.</summary>
+/// <summary>Jobs of the settings side that need neither views nor the backend: 8, 17, 19, 21 to 25.</summary>
 public class SettingsSideTests : GameTest
 {
     static GameObject UI(string name, Transform parent = null, params Type[] components)
@@ -234,5 +235,54 @@ public class SettingsSideTests : GameTest
 
         var validate = typeof(TestCERT).GetMethod("ValidateCertificate", BindingFlags.Instance | BindingFlags.NonPublic);
         Assert.False((bool)validate.Invoke(new TestCERT(), new object[] { new byte[] { 1, 2, 3 } }));
+    }
+
+    static PrivacyPolicy Policy()
+    {
+        var policy = UI("PrivacyPolicy");
+        var panel = UI("Panel", policy.transform);
+        UI("AcceptBtn", panel.transform, typeof(Button));
+        UI("PrivateProcyBtn", panel.transform, typeof(Button));
+        var info = UI("Info", policy.transform);
+        UI("BackBtn", info.transform, typeof(Button));
+        var text = UI("Text", UI("Viewport", UI("Scroll View", UI("Image", info.transform).transform).transform).transform, typeof(Text));
+        text.GetComponent<Text>().text = "欢迎使用3D隧道赛车";
+        return policy.AddComponent<PrivacyPolicy>();
+    }
+
+    [Fact]
+    public void PrivacyPolicyShowsTheProductNameAndStoresConsent()
+    {
+        var policy = Policy();
+        Engine.Frame();
+        Assert.Equal("欢迎使用Stair Game", policy.content.text);
+        Assert.False(policy.info.gameObject.activeSelf);
+        Engine.Click(policy.transform.Find("Panel/PrivateProcyBtn").gameObject);
+        Assert.True(policy.info.gameObject.activeSelf);
+        Engine.Click(policy.info.Find("BackBtn").gameObject);
+        Assert.False(policy.info.gameObject.activeSelf);
+        Engine.Click(policy.transform.Find("Panel/AcceptBtn").gameObject);
+        Assert.False(policy.gameObject.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt(PrivacyPolicy.IsAcceptKey));
+        Assert.False(Policy().gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void IntroVideoPlaysIntoTheImageThenOpensTheChooserOrTheMainScene()
+    {
+        foreach (var stored in new[] { false, true })
+        {
+            if (stored) PlayerPrefs.SetInt(Wait2LoadLobby.IS3DKEY, 0);
+            var intro = Make<SimpleUIFrame.Ctrl_MovingCtrl>();
+            intro.image = UI("Video", null, typeof(RawImage)).GetComponent<RawImage>();
+            intro.videoToPlay = new VideoClip { length = 1 };
+            intro.PlayVideos();
+            Engine.RunFrames(3);
+            Assert.True(intro.IsPlaying());
+            Assert.NotNull(intro.image.texture);
+            Engine.RunSeconds(1.1f);
+            Assert.Equal(stored ? "" : "L2Choose", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(stored ? 2 : -1, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        }
     }
 }
