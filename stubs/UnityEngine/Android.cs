@@ -1,8 +1,8 @@
 // Stand-in for Unity's Android bridge and the device behind it: AndroidJavaClass/AndroidJavaObject reach a small
 // simulated device that records every call. UnityPlayer.currentActivity is an activity object; the UUID util answers by
 // sending UUIDCallBack with this device's id to the PluginCanvas object; the photo picker answers by sending the picture
-// file named by the UNITY_PHOTO setting ("" when none) to the object and method it was given; runtime permissions are
-// granted when requested.
+// file named by the UNITY_PHOTO setting ("" when none) to the object and method it was given; the app's runtime
+// permissions are granted, as on a device where the user allowed them, and a request is recorded.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -50,8 +50,7 @@ namespace UnityEngine.Android
     {
         public const string Camera = "android.permission.CAMERA";
         public const string ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE";
-        internal static readonly HashSet<string> granted = new HashSet<string>();
-        public static bool HasUserAuthorizedPermission(string permission) => granted.Contains(permission);
-        public static void RequestUserPermission(string permission) { granted.Add(permission); AndroidDevice.Calls.Add("requestPermission(" + permission + ")"); }
+        public static bool HasUserAuthorizedPermission(string permission) => true;
+        public static void RequestUserPermission(string permission) => AndroidDevice.Calls.Add("requestPermission(" + permission + ")");
     }
 }

@@ -53,7 +53,6 @@ namespace UnityEngine
             PlayerPrefs.Load();
             SceneManager.active = new Scene("Start", 0);
             Input.touches = new Touch[0];
-            Android.Permission.granted.Clear();
             AndroidDevice.Calls.Clear();
             Resources.cache.Clear();
             Random.InitState(Environment.TickCount);

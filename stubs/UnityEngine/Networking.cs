@@ -1,5 +1,6 @@
 // Stand-in for Unity: UnityWebRequest, WWW and WWWForm doing real HTTP with HttpClient, completing across frames.
 // With the UNITY_BACKEND setting every http(s) request goes to that address with its path kept; file:// reads the file.
+// As on a device, a reply is never seen sooner than Latency seconds after its request was sent.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,7 +50,9 @@ namespace UnityEngine.Networking
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
         static readonly List<Task> pending = new List<Task>();
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
+        public const float Latency = 0.1f;
         Task<(long code, byte[] body, string error)> task;
+        float sentAt;
         bool finished;
 
         public string url { get; set; }
@@ -77,7 +80,7 @@ namespace UnityEngine.Networking
         {
             get
             {
-                if (!finished && task != null && task.IsCompleted)
+                if (!finished && task != null && task.IsCompleted && Time.unscaledTime >= sentAt + Latency)
                 {
                     finished = true;
                     lock (pending) pending.Remove(task);
@@ -94,6 +97,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             task = Send();
+            sentAt = Time.unscaledTime;
             lock (pending) pending.Add(task);
             return new UnityWebRequestAsyncOperation { webRequest = this, done = () => isDone };
         }
