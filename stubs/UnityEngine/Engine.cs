@@ -61,18 +61,18 @@ namespace UnityEngine
 
         // ---------- driver ----------
         public static void RunFrames(int count) { for (int i = 0; i < count && !QuitRequested; i++) { Frame(); WaitForNetwork(); } }
-        /// <summary>Runs frames until the condition holds or maxSeconds of simulated time pass; true when it held.</summary>
+        /// <summary>Runs frames until the condition holds or maxSeconds of simulated (unscaled) time pass; true when it held.</summary>
         public static bool RunUntil(Func<bool> condition, float maxSeconds = 30f)
         {
-            float end = Time.time + maxSeconds;
+            float end = Time.unscaledTime + maxSeconds;
             while (!condition())
             {
-                if (Time.time >= end || QuitRequested) return false;
+                if (Time.unscaledTime >= end || QuitRequested) return false;
                 Frame(); WaitForNetwork();
             }
             return true;
         }
-        public static void RunSeconds(float seconds) { float end = Time.time + seconds; RunUntil(() => Time.time >= end, seconds + 1); }
+        public static void RunSeconds(float seconds) => RunUntil(() => false, seconds);
         /// <summary>Runs frames paced in real time, as a device does, until Application.Quit or the given seconds.</summary>
         public static void RunRealTime(float seconds)
         {

@@ -83,7 +83,6 @@ namespace UnityEngine.Networking
                 if (!finished && task != null && task.IsCompleted && Time.unscaledTime >= sentAt + Latency)
                 {
                     finished = true;
-                    lock (pending) pending.Remove(task);
                     (responseCode, var body, error) = task.Result;
                     isNetworkError = responseCode == 0;
                     isHttpError = responseCode >= 400;
@@ -102,11 +101,11 @@ namespace UnityEngine.Networking
             return new UnityWebRequestAsyncOperation { webRequest = this, done = () => isDone };
         }
 
-        /// <summary>Waits in real time until a pending request completes or the time is up (none pending: returns at once).</summary>
+        /// <summary>Waits in real time until a request in flight completes or the time is up (none in flight: returns at once).</summary>
         public static void WaitAny(TimeSpan most)
         {
             Task[] now;
-            lock (pending) now = pending.ToArray();
+            lock (pending) { pending.RemoveAll(t => t.IsCompleted); now = pending.ToArray(); }
             if (now.Length > 0) Task.WaitAny(now, most);
         }
 
