@@ -30,6 +30,8 @@ namespace UnityEngine.Events
             foreach (var (target, method, arg) in persistent.ToList())
             {
                 var types = arg == null ? Type.EmptyTypes : new[] { typeof(string) };
+                // GameObject.SetActive with a "true"/"false" arg, as a prefab's persistent call can target the object itself.
+                if (method == "SetActive" && bool.TryParse(arg, out var on)) { target.SetActive(on); continue; }
                 var receiver = target.components.FirstOrDefault(c => c.GetType().GetMethod(method, types) != null)
                     ?? throw new MissingMethodException("No component of " + target.name + " has " + method);
                 try { receiver.GetType().GetMethod(method, types).Invoke(receiver, arg == null ? null : new object[] { arg }); }

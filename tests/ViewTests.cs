@@ -1,0 +1,242 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using selsatra;
+using UnityEngine;
+using UnityEngine.UI;
+using VisualProgramme;
+using Xunit;
+
+/// <summary>The views the scripts load with Resources.Load, loaded through the scripts' own code, with no backend.</summary>
+public class ViewTests : GameTest
+{
+    const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    public ViewTests()
+    {
+        SettingData.mInfo = new SettingReceiveInfo("App", "p", "t", "1", "https://a.apk", "https://i.app");
+        StringEnum.needUpdate = false; StringEnum.uuid = ""; StringEnum.appDisplayName = "App";
+        SetStatic(typeof(StartUpCanvas), "isShow", false);
+    }
+
+    static object Get(object o, string field) => o.GetType().GetField(field, Any).GetValue(o);
+    /// <summary>Hands a private reply handler a successful server reply.</summary>
+    static void Reply(object o, string handler, string data) =>
+        o.GetType().GetMethod(handler, Any).Invoke(o, new object[] { new EventBase(new HttpPack { result = { code = 0, data = data } }) });
+    static void Click(Component c, string path) => Engine.Click(c.transform.Find(path).gameObject);
+    static void Landscape() { Screen.orientation = ScreenOrientation.LandscapeLeft; Engine.Frame(); }
+    static bool Portrait => Screen.width < Screen.height;
+    static TipsPage Page => CanvasPageBase<TipsPage>.Instance;
+    static GameObject Tip(string name, bool? portrait = null) =>
+        Page.transform.Find(((portrait ?? Portrait) ? "VerticalPanel/" : "HorizontalPanel/") + name).gameObject;
+    static Demo NewDemo() { var go = new GameObject("Demo"); go.SetActive(false); return go.AddComponent<Demo>(); }
+
+    static SettingMainPanelUI OpenSettings()
+    {
+        SettingManager.LoadSettingPanel(_ => { }, () => { }, false);
+        Engine.RunFrames(2);
+        return UnityEngine.Object.FindObjectOfType<SettingMainPanelUI>();
+    }
+
+    static readonly Dictionary<string, Action> Loaders = new Dictionary<string, Action>
+    {
+        ["UIPrefabs/AboutCanvas"] = AboutUsPanel.ShowAboutPanel,
+        ["UIPrefabs/ActivePanel"] = () => ActivePanelUI.ShowActivePanel(new GameObject("Canvas").transform),
+        ["UIPrefabs/SettingCanvas"] = () => OpenSettings(),
+        ["UIPrefabs/AndroidCamera"] = () =>
+        {
+            var main = OpenSettings();
+            Reply(main, "HandleHttpRequest_GetUserInfo", "{\"info\":{\"nickname\":\"n\",\"head_pic\":\"\",\"mobile\":\"138\"}}");
+            main.OnModifyIconClick();
+        },
+        ["UIPrefabs/SystemTipItem"] = () => ShowNotice(),
+        ["UIPrefabs/DetailsPanel"] = () => { var item = ShowNotice(); Engine.Frame(); Engine.Click(item.gameObject); },
+        ["DetectView"] = DetectView.OpenView,
+        ["IntroduceView"] = () => { new GameObject("MoSetting"); IntroduceView.OpenView(); },
+        ["MoSetting"] = MoSetting.OpenMoSettingView,
+        ["Prefabs/UI/PluginCanvas"] = () => _ = PluginCanvas.Instance,
+        ["Prefabs/UI/StartUpCanvas"] = () => _ = StartUpCanvas.Instance,
+        ["Prefabs/UI/TipsPage"] = () => _ = Page,
+    };
+    public static IEnumerable<object[]> Views => Loaders.Keys.Select(k => new object[] { k });
+
+    static SystemTipItem ShowNotice()
+    {
+        var main = OpenSettings();
+        main.OnSystemTipClick();
+        Reply(main.mSystemTipPanel.GetComponent<SystemTipPanel>(), "HandleHttpRequest_SystemTips", "{\"list\":[{\"title\":\"t\",\"add_time\":\"1\",\"content\":\"c\"}]}");
+        return UnityEngine.Object.FindObjectOfType<SystemTipItem>();
+    }
+
+    static IEnumerable<Transform> Tree(Transform t) => new[] { t }.Concat(t.Cast<Transform>().SelectMany(Tree));
+
+    [Theory, MemberData(nameof(Views))]
+    public void ViewLoadsWithEveryFieldSetAndEveryCallWired(string path)
+    {
+        Loaders[path]();
+        Engine.RunFrames(3);
+        Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Exception"));
+        foreach (var c in Tree(Resources.Load<GameObject>(path).transform).SelectMany(t => t.GetComponents<Component>()))
+        {
+            for (var t = c.GetType(); t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(Any | BindingFlags.DeclaredOnly).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                {
+                    var v = f.GetValue(c);
+                    var items = v is Array a ? a.Cast<object>() : new[] { v };
+                    if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType))
+                        Assert.True(items.All(i => (UnityEngine.Object)i != null), path + ": " + c.name + "." + f.Name);
+                }
+            if (c is Button b)
+                foreach (ITuple call in (System.Collections.IEnumerable)typeof(UnityEngine.Events.UnityEventBase).GetField("persistent", Any).GetValue(b.onClick))
+                {
+                    var (go, method, arg) = ((GameObject)call[0], (string)call[1], (string)call[2]);
+                    var types = arg == null ? Type.EmptyTypes : new[] { typeof(string) };
+                    Assert.True(method == "SetActive" || go.GetComponents<Component>().Any(x => x.GetType().GetMethod(method, types) != null), path + ": " + method);
+                }
+        }
+    }
+
+    [Fact]
+    public void Job5_TipsShowTheirMessages()
+    {
+        var demo = NewDemo();
+        demo.TipTest("FadeTip");
+        Assert.Equal("测试一下能不能用", Tip("FadeTip").GetComponent<FadeTip>().setText.text);
+        demo.TipTest("Sure3DTip");
+        Engine.Click(Tip("Sure3DTip/CloseBtn"));
+        Assert.False(Tip("Sure3DTip").activeSelf);
+        StringEnum.appDisplayName = "MyApp";
+        demo.TipTest("PrivacyPolicyTip");
+        Assert.Equal("欢迎使用MyApp", Tip("PrivacyPolicyTip/Text").GetComponent<Text>().text);
+        StringEnum.needUpdate = true; StringEnum.appVersion = "2.0";
+        demo.TipTest("AppUpdateTip");
+        Assert.Equal(("https://www.baidu.com", "https://www.baidu.com?1"), (StringURL.androidAppPath, StringURL.iosAppPath));
+        Assert.Equal("v2.0", Tip("AppUpdateTip").GetComponent<AppUpdateTip>().VersionTxt.text);
+        Engine.Click(Tip("AppUpdateTip/JumpBtn"));
+        Assert.Contains("https://www.baidu.com", Engine.OpenedURLs);
+        Engine.Click(Tip("AppUpdateTip/CloseBtn"));
+        StringEnum.needUpdate = false;
+        demo.TipTest("AppUpdateTip");
+        Assert.False(Tip("AppUpdateTip").activeSelf);
+        Assert.Equal("无更新", Tip("FadeTip").GetComponent<FadeTip>().setText.text);
+    }
+
+    [Fact]
+    public void Job5_3DActivityTurnsToPortraitAndBack()
+    {
+        Landscape();
+        NewDemo().TipTest("Is3DActiveTip");
+        Click(Page, "HorizontalPanel/Is3DActiveTip/BuyBtn");
+        var show = Tip("Buy3DShowTip", true);
+        Assert.True(Engine.RunUntil(() => show.activeSelf, 5));
+        Assert.True(Portrait);
+        Assert.False(Tip("Is3DActiveTip", false).activeSelf);
+        Engine.RunSeconds(2.5f);
+        Assert.Equal(2, Get(show.GetComponent<Buy3DShowTip>(), "timeNum"));
+        Click(show.transform, "ReturnBtn");
+        Assert.True(Engine.RunUntil(() => !show.activeSelf, 5));
+        Assert.False(Portrait);
+    }
+
+    [Fact]
+    public void Job6_PluginCanvasScalesTurnsAndGetsTheDevice()
+    {
+        var canvas = PluginCanvas.Instance;
+        Assert.Equal(0, canvas.scaler.matchWidthOrHeight);
+        bool turned = false;
+        canvas.ScreenTurn(ScreenOrientation.LandscapeLeft, () => turned = true);
+        Assert.True(canvas.CannotClick.activeSelf);
+        Assert.True(Engine.RunUntil(() => turned, 5));
+        Assert.Equal(1, canvas.scaler.matchWidthOrHeight);
+        Assert.False(canvas.CannotClick.activeSelf);
+        Assert.True(Engine.RunUntil(() => StringEnum.uuid != "", 5));
+        Assert.Equal(SystemInfo.deviceUniqueIdentifier, StringEnum.uuid);
+        Assert.Contains("com.example.tools.Util.GetUUID(android.app.Activity)", AndroidDevice.Calls); // after the permission checks
+    }
+
+    [Fact]
+    public void Job15_AboutPanelTurnsToPortraitAndCountsTime()
+    {
+        Landscape();
+        AboutUsPanel.ShowAboutPanel();
+        var about = UnityEngine.Object.FindObjectOfType<AboutUsPanel>();
+        Engine.RunSeconds(2);
+        Assert.True(Portrait);
+        Assert.InRange((float)Get(about, "mTime"), 1.9f, 2.1f);
+        Click(about, "ReturnBtn");
+        Engine.Frame();
+        Assert.True(about == null);
+        Assert.False(Portrait);
+    }
+
+    [Fact]
+    public void Job16_ActivationPromptsOpenAndClose()
+    {
+        new GameObject("Canvas").AddComponent<Canvas>();
+        MoSetting.ShowActivePanel();
+        var panel = UnityEngine.Object.FindObjectOfType<ActivePanelUI>();
+        Click(panel, "DownloadBtn");
+        Assert.Contains("https://apps.apple.com/cn/app/3d%E9%A5%AD/id1442423874", Engine.OpenedURLs);
+        Click(panel, "AboutBtn");
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<AboutUsPanel>());
+        Click(panel, "ReturnBtn");
+        Engine.Frame();
+        Assert.True(panel == null);
+        foreach (var button in new[] { "Know", "Download" })
+        {
+            DetectView.OpenView();
+            Engine.Frame();
+            var view = GameObject.Find("DetectView(Clone)");
+            Click(view.transform, "DetectView/" + button);
+            Assert.True(view == null);
+        }
+        Assert.Equal(2, Engine.OpenedURLs.Count);
+        PlayerPrefs.SetInt("is3DActive", 1);
+        MoSetting.OpenMoSettingView();
+        Engine.Frame();
+        Engine.Click(GameObject.Find("MoSetting/MoSetting/grid/AbountBtn"));
+        Engine.Frame();
+        var intro = GameObject.Find("IntroduceView(Clone)");
+        Click(intro.transform, "BackBtn");
+        Engine.Frame();
+        Assert.True(intro == null);
+        Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void Rule_TipPanelFollowsTheScreen_PlainTipIsOnlyActivated()
+    {
+        Page.SetCommomTip(TipType.Sure3D, "ignored");
+        Assert.True(Tip("Sure3DTip", true).activeSelf);
+        Assert.False(Tip("Sure3DTip", false).activeSelf);
+        Landscape();
+        Page.SetCommomTip(TipType.Sure3D);
+        Assert.True(Tip("Sure3DTip", false).activeSelf);
+        Assert.Equal(1, PluginCanvas.Instance.scaler.matchWidthOrHeight);
+    }
+
+    [Theory, InlineData(1f), InlineData(0f)]
+    public void Rule_FadeTipShowsFadesAndHidesOnUnscaledTime(float timeScale)
+    {
+        Time.timeScale = timeScale;
+        Page.SetCommomTip(TipType.Fade, "hi");
+        var fade = Tip("FadeTip").GetComponent<FadeTip>();
+        Engine.RunFrames(20);
+        Assert.Equal((true, 0.5f), (fade.gameObject.activeSelf, fade.mImage.color.a));
+        Engine.RunFrames(10);
+        Assert.True(fade.gameObject.activeSelf);
+        Assert.True(fade.mImage.color.a < 0.5f && fade.setText.color.a < 1f);
+        Engine.RunFrames(25);
+        Assert.False(fade.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Rule_AboutPanelKeepsPortraitWhenOpenedInPortrait()
+    {
+        AboutUsPanel.ShowAboutPanel();
+        Engine.Frame();
+        Click(UnityEngine.Object.FindObjectOfType<AboutUsPanel>(), "ReturnBtn");
+        Engine.Frame();
+        Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+        Assert.True(Portrait);
+    }
+}
