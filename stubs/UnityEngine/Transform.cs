@@ -60,10 +60,11 @@ namespace UnityEngine
                 foreach (var t in c.Tree(filter)) yield return t;
         }
 
+        /// <summary>This object first (active or not), then its active children, depth first.</summary>
         internal T GetComponentInChildren<T>(bool includeInactive)
         {
             foreach (var t in Tree())
-                if (includeInactive || t.gameObject.activeInHierarchy)
+                if (includeInactive || t == this || t.gameObject.activeInHierarchy)
                 {
                     var c = t.gameObject.GetComponent<T>();
                     if (c != null) return c;
