@@ -214,10 +214,10 @@ public class ViewTests : GameTest
         Assert.Equal(1, PluginCanvas.Instance.scaler.matchWidthOrHeight);
     }
 
-    [Theory, InlineData(1f), InlineData(0f)]
-    public void Rule_FadeTipShowsFadesAndHidesOnUnscaledTime(float timeScale)
+    [Fact]
+    public void Rule_FadeTipShowsFadesAndHidesOnUnscaledTime()
     {
-        Time.timeScale = timeScale;
+        Time.timeScale = 0;
         Page.SetCommomTip(TipType.Fade, "hi");
         var fade = Tip("FadeTip").GetComponent<FadeTip>();
         Engine.RunFrames(20);

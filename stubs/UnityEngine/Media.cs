@@ -79,7 +79,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material material { get; set; }
-        public bool enabled { get; set; } = true;
         /// <summary>The world box of the mesh on this object: its bounds scaled by the object's scale, around its position.</summary>
         public Bounds bounds
         {
@@ -135,7 +134,7 @@ namespace UnityEngine
     [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
     public sealed class Rigidbody : Component { public RigidbodyConstraints constraints { get; set; } }
 
-    public sealed class AudioClip : Object { public float length { get; set; } = 1f; }
+    public sealed class AudioClip : Object { }
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
@@ -150,7 +149,6 @@ namespace UnityEngine
     public sealed class TextMesh : Component
     {
         public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
     }
 }
 

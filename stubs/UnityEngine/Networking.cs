@@ -34,7 +34,6 @@ namespace UnityEngine
         public override bool keepWaiting => !isDone;
         public string error => request.error;
         public string text => request.downloadHandler.text;
-        public byte[] bytes => request.downloadHandler.data;
     }
 }
 
@@ -45,7 +44,7 @@ namespace UnityEngine.Networking
         public UnityWebRequest webRequest { get; internal set; }
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
         static readonly List<Task> pending = new List<Task>();
@@ -65,7 +64,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
 
-        public UnityWebRequest() : this(null) { }
         public UnityWebRequest(string url, string method = "GET") { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
         { this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
@@ -132,8 +130,6 @@ namespace UnityEngine.Networking
                 return (0L, null, e is UriFormatException || e is ArgumentException ? "Malformed URL" : "Cannot connect to destination host");
             }
         }
-
-        public void Dispose() { }
     }
 
     public class UploadHandler

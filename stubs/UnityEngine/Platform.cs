@@ -81,7 +81,6 @@ namespace UnityEngine
         public static bool isDebugBuild => true;
         static void Write(string line) { lock (Engine.Logs) Engine.Logs.Add(line); Console.WriteLine(line); }
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
-        public static void LogWarning(object message) => Write("Warning: " + message);
         public static void LogError(object message) => Write("Error: " + message);
         public static void LogException(Exception e) => Write("Exception: " + e);
     }
@@ -97,14 +96,10 @@ namespace UnityEngine
         public static void Save() => System.IO.File.WriteAllText(File, JsonSerializer.Serialize(values));
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteAll() { values.Clear(); Save(); }
-        public static void DeleteKey(string key) { values.Remove(key); Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) =>
             values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out var i) ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) =>
-            values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
         public static string GetString(string key, string defaultValue = "") =>
             values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
     }

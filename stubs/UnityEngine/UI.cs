@@ -14,7 +14,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<(GameObject target, string method, string arg)> persistent = new List<(GameObject, string, string)>();
         internal void AddPersistentCall(GameObject target, string method, string arg) => persistent.Add((target, method, arg));
-        public int GetPersistentEventCount() => persistent.Count;
 
         /// <summary>A copy for a cloned object: persistent calls pointing into the copy, no runtime listeners.</summary>
         internal UnityEventBase CloneFor(Dictionary<Object, Object> map)
@@ -44,7 +43,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { InvokePersistent(); foreach (var l in listeners.ToList()) l(); }
     }
@@ -53,7 +51,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg0) { InvokePersistent(); foreach (var l in listeners.ToList()) l(arg0); }
     }
@@ -91,7 +88,6 @@ namespace UnityEngine.UI
     {
         public string text { get; set; } = "";
         public FontStyle fontStyle { get; set; }
-        public int fontSize { get; set; } = 14;
     }
     public class Image : Graphic
     {
@@ -101,7 +97,7 @@ namespace UnityEngine.UI
     }
     public class RawImage : Graphic { public Texture texture { get; set; } }
 
-    public class Selectable : UIBehaviour { public bool interactable { get; set; } = true; }
+    public class Selectable : UIBehaviour { }
     public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }
