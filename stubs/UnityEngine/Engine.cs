@@ -49,7 +49,7 @@ namespace UnityEngine
             Screen.Reset(Setting("UNITY_SCREEN", "1080x2340"));
             Application.Reset(Setting("UNITY_DATA_PATH", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-data")),
                 Setting("UNITY_APP_VERSION", "1.0"), Enum.Parse<RuntimePlatform>(Setting("UNITY_PLATFORM", "Android")));
-            SystemInfo.deviceIdSetting = Setting("UNITY_DEVICE_ID", null);
+            SystemInfo.Reset(Setting("UNITY_DEVICE_ID", null));
             PlayerPrefs.Load();
             SceneManager.active = new Scene("Start", 0);
             Input.touches = new Touch[0];

@@ -106,16 +106,12 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        internal static string deviceIdSetting;
         /// <summary>A stable id of this device: a hash of the machine id (or the UNITY_DEVICE_ID setting).</summary>
-        public static string deviceUniqueIdentifier
+        public static string deviceUniqueIdentifier { get; private set; }
+        internal static void Reset(string setting)
         {
-            get
-            {
-                if (deviceIdSetting != null) return deviceIdSetting;
-                var seed = System.IO.File.Exists("/etc/machine-id") ? System.IO.File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
-                return Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(seed))).ToLowerInvariant();
-            }
+            var seed = System.IO.File.Exists("/etc/machine-id") ? System.IO.File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
+            deviceUniqueIdentifier = setting ?? Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(seed))).ToLowerInvariant();
         }
     }
 
