@@ -6,7 +6,8 @@ cd "$(dirname "$0")"
 seconds=${1:-20}; data=${2:-data}; port=${3:-5080}
 dotnet build Start/Start.csproj -nologo -v q -clp:ErrorsOnly
 dotnet build stubs/AppServer/AppServer.csproj -nologo -v q -clp:ErrorsOnly
-dotnet stubs/AppServer/bin/Debug/net10.0/AppServer.dll "$port" &
+mkdir -p "$data"
+dotnet stubs/AppServer/bin/Debug/net10.0/AppServer.dll "$port" "" "$data/accounts.json" &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
 for _ in $(seq 50); do (echo > /dev/tcp/127.0.0.1/"$port") 2>/dev/null && break; sleep 0.1; done

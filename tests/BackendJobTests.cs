@@ -24,12 +24,17 @@ public class BackendJobTests : BackendTest
         Assert.Equal(StringEnum.token, SettingData.mInfo.token);
         Assert.Equal("https://appmarket.example/android/game", MoSetting.AndroidURL);
 
+        var token = StringEnum.token;
         PlayerPrefs.SetInt(Wait2LoadLobby.IS3DKEY, 0);
         PlayerPrefs.SetInt(PrivacyPolicy.IsAcceptKey, 1);
-        Engine.Reset();
+        Engine.Reset();   // a later launch: the token is stored, the uuid arrives a few frames after boot
+        StringEnum.token = StringEnum.uuid = "";
+        SettingData.mInfo = null;
         SetStatic(typeof(StartUpCanvas), "isShow", false);
         new GameObject("InitSetting").AddComponent<InitSetting>();
-        Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == 2, 15));
+        Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == 2 && SettingData.mInfo != null, 15));
+        Assert.Contains(Engine.Logs, l => l.Contains("\"active\":\"0\""));
+        Assert.Equal(token, SettingData.mInfo.token);
     }
 
     [Fact]
@@ -93,7 +98,7 @@ public class BackendJobTests : BackendTest
         Engine.RunFrames(2);
         Assert.True(splash == null);
 
-        Restart("1.0", "http://127.0.0.1:1");
+        Restart("1.0", ClosedBackend);
         Splash("game", () => ended++);
         Engine.RunSeconds(6.5f);
         Assert.Equal(1, ended);
@@ -134,7 +139,7 @@ public class BackendJobTests : BackendTest
         view.CheckIsActive();
         Assert.True(Until(() => Find("DetectView(Clone)") != null));
 
-        Post("/stand-in/activate", "uuid", StringEnum.uuid);
+        server.Activate(StringEnum.uuid);
         Engine.Click(view._3dBtn);
         Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == 2));
         Assert.True(SDKController.Is3DMode);
@@ -279,7 +284,7 @@ public class BackendJobTests : BackendTest
         Assert.Equal("11", main.mFontCount.text);
         main.OnSubmitIdeaClick();
         Assert.True(Until(() => tip.mText.text == "提交成功" && !main.mIdeaPanel.activeSelf));
-        Assert.Contains("more stairs", Post("/stand-in/state").GetProperty("accounts").GetProperty(Account).GetProperty("suggestions").ToString());
+        Assert.Contains("more stairs", server.AccountState(Account).Suggestions);
         Engine.RunSeconds(2.1f);
         Assert.False(tip.gameObject.activeSelf);
 
@@ -313,7 +318,7 @@ public class BackendJobTests : BackendTest
         camera.OnOkSelectClick();
         Assert.True(Until(() => camera == null));
         Assert.Equal(1010f, main.mIconImage.sprite.rect.width);
-        var head = Post("/stand-in/state").GetProperty("accounts").GetProperty(Account).GetProperty("head_pic").GetString();
+        var head = server.AccountState(Account).HeadPic;
         Assert.StartsWith("file://", head);
         Assert.True(File.Exists(new Uri(head).LocalPath));
     }

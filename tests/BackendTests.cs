@@ -11,7 +11,7 @@ using Xunit;
 /// <summary>Tests that talk to the backend stand-in, started once on a free loopback port; a new device per test.</summary>
 public abstract class BackendTest : GameTest
 {
-    static readonly AppServer.Server server = StartServer();
+    protected static readonly AppServer.Server server = StartServer();
     static readonly HttpClient http = new HttpClient();
 
     static AppServer.Server StartServer()
@@ -67,7 +67,7 @@ public class BackendTests : BackendTest
         Assert.Equal(32, PlayerPrefs.GetString("Token").Length);
         Assert.Equal(PlayerPrefs.GetString("Token"), StringEnum.token);
 
-        Post("/stand-in/activate", "uuid", StringEnum.uuid);
+        server.Activate(StringEnum.uuid);
         Assert.True(Activation());
         Assert.Equal(1, PlayerPrefs.GetInt("is3DActive"));
         Engine.Reset();   // a stored activation answers at once, with no request
@@ -96,7 +96,7 @@ public class BackendTests : BackendTest
     [Fact]
     public void WithoutTheNetworkNoAnswerComes()
     {
-        Restart("1.0", "http://127.0.0.1:1");
+        Restart("1.0", ClosedBackend);
         StringEnum.uuid = SystemInfo.deviceUniqueIdentifier;
         Assert.Null(Activation());
         var badge = new GameObject("badge");

@@ -1,4 +1,5 @@
-// Stand-in for the game's backend: in-memory state seeded from seed.json, served over HttpListener on loopback.
+// Stand-in for the game's backend: state seeded from seed.json, served over HttpListener on loopback; accounts are kept
+// in the accounts file when one is given, activations only in memory (a test's own Activate call sets them).
 using System.Net;
 using System.Text;
 using System.Text.Encodings.Web;
@@ -13,10 +14,10 @@ public sealed class Server : IDisposable
     sealed class Account { public string Pass, Token, Nick, Head, Mobile; public int Mode = 1; public List<string> Suggestions = new(); }
     sealed class Fail(int code, string msg) : Exception(msg) { public readonly int Code = code; }
 
-    static readonly JsonSerializerOptions JsonOut = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+    static readonly JsonSerializerOptions JsonOut = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping, IncludeFields = true };
     readonly HttpListener listener = new();
     readonly JsonNode seed;
-    readonly string filesDir;
+    readonly string filesDir, accountsPath;
     readonly object gate = new();
     readonly Dictionary<string, Account> users = new(), tokens = new();
     readonly HashSet<string> activated = new();
@@ -24,8 +25,12 @@ public sealed class Server : IDisposable
 
     public string BaseUrl { get; }
 
-    public Server(int port, string seedPath = null)
+    public Server(int port, string seedPath = null, string accountsPath = null)
     {
+        this.accountsPath = accountsPath;
+        if (File.Exists(accountsPath))
+            foreach (var (name, a) in JsonSerializer.Deserialize<Dictionary<string, Account>>(File.ReadAllText(accountsPath), JsonOut))
+                users[name] = tokens[a.Token] = a;
         seedPath = Path.GetFullPath(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
         seed = JsonNode.Parse(File.ReadAllText(seedPath));
         var dir = Path.Combine(Path.GetDirectoryName(seedPath), "files");
@@ -34,6 +39,15 @@ public sealed class Server : IDisposable
         listener.Prefixes.Add(BaseUrl + "/");
         listener.Start();
         Task.Run(Loop);
+    }
+
+    /// <summary>A test's own call: marks the device activated.</summary>
+    public void Activate(string uuid) { lock (gate) activated.Add(uuid); }
+
+    /// <summary>A test's own read-out of an account: its head picture and its feedback.</summary>
+    public (string HeadPic, string[] Suggestions) AccountState(string user)
+    {
+        lock (gate) return (users[user].Head, users[user].Suggestions.ToArray());
     }
 
     public void Dispose() { try { listener.Close(); } catch { } }
@@ -90,6 +104,11 @@ public sealed class Server : IDisposable
         Console.WriteLine($"AppServer: {req.HttpMethod} {path} -> {result}");
     }
 
+    void SaveAccounts()
+    {
+        if (accountsPath != null) File.WriteAllText(accountsPath, JsonSerializer.Serialize(users, JsonOut));
+    }
+
     static string Send(HttpListenerContext ctx, int status, string type, byte[] body)
     {
         var res = ctx.Response;
@@ -140,6 +159,7 @@ public sealed class Server : IDisposable
                 if (users.ContainsKey(user)) throw new Fail(-1, "账号已存在");
                 var t = Guid.NewGuid().ToString("N");
                 users[user] = tokens[t] = new Account { Pass = F("password") ?? "", Token = t, Nick = user, Mobile = "138" + t[^8..] };
+                SaveAccounts();
                 return new() { ["token"] = t };
             }
             case "/api/sign/login":
@@ -186,6 +206,7 @@ public sealed class Server : IDisposable
                 if (nick == null && head == null) throw new Fail(1, "没有修改内容");
                 a.Nick = nick ?? a.Nick;
                 a.Head = head ?? a.Head;
+                SaveAccounts();
                 return new();
             }
             case "/api/suggest/add":
@@ -194,6 +215,7 @@ public sealed class Server : IDisposable
                 var content = F("content");
                 if (string.IsNullOrWhiteSpace(content)) throw new Fail(1, "内容不能为空");
                 a.Suggestions.Add(content);
+                SaveAccounts();
                 return new() { ["count"] = a.Suggestions.Count };
             }
             case "/api/notice/list":
@@ -202,21 +224,6 @@ public sealed class Server : IDisposable
             {
                 var s = proj?["settingBG"];
                 return new() { ["img"] = Abs(S(s, "img")), ["status"] = I(s, "status") };
-            }
-            case "/stand-in/activate":
-                activated.Add(F("uuid") ?? "");
-                return new();
-            case "/stand-in/state":
-            {
-                var accounts = new JsonObject();
-                foreach (var (name, a) in users)
-                    accounts[name] = new JsonObject
-                    {
-                        ["nickname"] = a.Nick, ["head_pic"] = Head(a), ["suggestions"] = new JsonArray(a.Suggestions.Select(x => (JsonNode)x).ToArray())
-                    };
-                var pg = new JsonObject();
-                foreach (var (name, (count, time)) in pages) pg[name] = new JsonObject { ["count"] = count, ["time"] = time };
-                return new() { ["accounts"] = accounts, ["pages"] = pg };
             }
             default: return null;
         }

@@ -168,6 +168,11 @@ namespace selsatra
 		{
 			WWWForm form = new WWWForm();
 			form.AddField("project", StringEnum.projectName);
+			float uuidDeadline = Time.unscaledTime + 5f;
+			while (string.IsNullOrEmpty(StringEnum.uuid) && Time.unscaledTime < uuidDeadline)
+			{
+				yield return null;
+			}
 			if (string.IsNullOrEmpty(StringEnum.uuid))
 			{
 				Debug.Log("zylog:未找到uuid！");
