@@ -4,16 +4,18 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test starts on a fresh engine: new data folder, default screen, no backend unless asked.</summary>
+/// <summary>Each test starts on a fresh engine: new data folder, default screen, a closed backend address unless asked.</summary>
 public abstract class GameTest : IDisposable
 {
+    protected const string ClosedBackend = "http://127.0.0.1:1";
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "unity-test-" + Guid.NewGuid().ToString("N"));
 
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", DataPath);
         Environment.SetEnvironmentVariable("OSS_FOLDER", Path.Combine(DataPath, "oss"));
-        foreach (var name in new[] { "UNITY_BACKEND", "UNITY_SCREEN", "UNITY_APP_VERSION", "UNITY_PLATFORM", "UNITY_PHOTO", "UNITY_DEVICE_ID" })
+        Environment.SetEnvironmentVariable("UNITY_BACKEND", ClosedBackend);
+        foreach (var name in new[] { "UNITY_SCREEN", "UNITY_APP_VERSION", "UNITY_PLATFORM", "UNITY_PHOTO", "UNITY_DEVICE_ID" })
             Environment.SetEnvironmentVariable(name, null);
         Engine.Reset();
     }
