@@ -157,6 +157,8 @@ public class ViewTests : GameTest
     public void Job15_AboutPanelTurnsToPortraitAndCountsTime()
     {
         Landscape();
+        SettingData.mInfo = null;   // no network at boot, so the settings were never set up
+        Time.timeScale = 0;         // opened from the quick settings, which pause the game
         AboutUsPanel.ShowAboutPanel();
         var about = UnityEngine.Object.FindObjectOfType<AboutUsPanel>();
         Engine.RunSeconds(2);

@@ -32,7 +32,7 @@ public class AboutUsPanel : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        mTime += Time.deltaTime;
+        mTime += Time.unscaledDeltaTime;
     }
 
     void Init()

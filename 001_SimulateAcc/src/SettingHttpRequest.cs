@@ -7,7 +7,7 @@ using VisualProgramme.EventHandler;
 
 /// <summary>
 /// Requests of the settings panels: each posts JSON to SettingData.mUrl + a path, with the project of
-/// SettingData.mUrlParameter and the token of SettingData.mInfo. InitSetting must run first.
+/// SettingData.mUrlParameter and the token of SettingData.mInfo, when InitSetting has set it.
 /// </summary>
 public class SettingHttpRequest
 {
@@ -16,7 +16,7 @@ public class SettingHttpRequest
     void Post(EventCallBack callback, string path, JsonData data)
     {
         data["project"] = SettingData.mUrlParameter;
-        HttpHelper.Instance.HttpPost(callback, SettingData.mUrl + path, SettingData.mInfo.token, data.ToJson());
+        HttpHelper.Instance.HttpPost(callback, SettingData.mUrl + path, SettingData.mInfo?.token, data.ToJson());
     }
 
     //设置界面背景图，状态为1时下载
