@@ -303,6 +303,24 @@ public class StairGameTests : GameTest
     }
 
     [Fact]
+    public void FillingAStairUsesTheSpotsItsObjectsHoldNow()
+    {
+        Build(new ItemData { itemType = ItemType.Coin, frequency = 1 });
+        var stairs = Stairs().Where(s => s.transform.position.z > 1.5f && On<ItemController>(s).Count == 1 && Placed(s) < 5).ToList();
+        foreach (var obstacle in On<ObstacleController>(stairs[0])) obstacle.Explode();
+        stairs[0].FillCoins();
+        Assert.Equal(5, Placed(stairs[0]));
+
+        var coin = On<ItemController>(stairs[1]).Single();
+        var taken = On<Transform>(stairs[1]).Select(t => t.localPosition).ToList();
+        var free = Enum.GetValues<StairPosition>().First(p => !taken.Contains(StairController.LocalPosition(p)));
+        coin.MoveToPosition(1, free);
+        stairs[1].FillObstacles();
+        Engine.RunSeconds(3);
+        Assert.Equal(5, On<Transform>(stairs[1]).Select(t => Math.Round(t.localPosition.x * 2)).Distinct().Count());
+    }
+
+    [Fact]
     public void LoadedScreenshotReadsThePngInTheDataFolder()
     {
         Build();

@@ -14,6 +14,11 @@ public class ItemController : MonoBehaviour
     private float movingSpeed;
     private Vector3 targetPos;
 
+    /// <summary>
+    /// Local position of the item's spot on its stair: where it goes while it moves
+    /// </summary>
+    public Vector3 Spot => isMoving ? targetPos : transform.localPosition;
+
     private void OnEnable()
     {
         isMoving = false;

@@ -61,6 +61,7 @@ public class StairController : MonoBehaviour
     /// </summary>
     public void FillCoins()
     {
+        FindUsedPositions();
         while (usedPositions.Count < positionsX.Length)
         {
             GameManager.Instance.CreateCoin(LocalPosition(TakeFreePosition()), transform);
@@ -72,6 +73,7 @@ public class StairController : MonoBehaviour
     /// </summary>
     public void FillObstacles()
     {
+        FindUsedPositions();
         while (usedPositions.Count < positionsX.Length)
         {
             GameManager.Instance.CreateObstacle(LocalPosition(TakeFreePosition()), transform);
@@ -103,6 +105,35 @@ public class StairController : MonoBehaviour
         else if (lerpType == LerpType.SmoothStep) t = Mathf.SmoothStep(0f, 1f, t);
         Vector3 pos = transform.position;
         transform.position = new Vector3(startX + Mathf.Lerp(limitLeft, limitRight, t), pos.y, pos.z);
+    }
+
+    /// <summary>
+    /// The positions of the stair's active items and obstacles as they are now (a moving item's is
+    /// where it goes), since objects explode and items move after CreateObjects placed them
+    /// </summary>
+    private void FindUsedPositions()
+    {
+        usedPositions.Clear();
+        foreach (Transform child in transform)
+        {
+            ItemController item = child.GetComponent<ItemController>();
+            if (!child.gameObject.activeSelf || (item == null && child.GetComponent<ObstacleController>() == null)) continue;
+            StairPosition position = NearestPosition(item != null ? item.Spot : child.localPosition);
+            if (!usedPositions.Contains(position)) usedPositions.Add(position);
+        }
+    }
+
+    /// <summary>
+    /// The StairPosition nearest to a local position on the stair (a moved item stops within a hair of its spot)
+    /// </summary>
+    private static StairPosition NearestPosition(Vector3 local)
+    {
+        int nearest = 0;
+        for (int i = 1; i < positionsX.Length; i++)
+        {
+            if (Mathf.Abs(positionsX[i] - local.x) < Mathf.Abs(positionsX[nearest] - local.x)) nearest = i;
+        }
+        return (StairPosition)nearest;
     }
 
     private StairPosition TakeFreePosition()
