@@ -109,7 +109,7 @@ public class StairGameTests : GameTest
             {
                 Assert.Equal(new Vector3(0, 0.5f * (i + 1), i + 1), stairs[i].transform.position);
                 Assert.Same(character.stairMesh, stairs[i].GetComponent<MeshFilter>().mesh);
-                Assert.Same(character.material, stairs[i].GetComponent<MeshRenderer>().material);
+                Assert.Same(character.material, stairs[i].GetComponent<MeshRenderer>().sharedMaterial);
                 Assert.Equal(i < 5 ? 0 : 1, On<ItemController>(stairs[i]).Count);
             }
             Assert.Equal(GameState.Prepare, gm.GameState);
@@ -238,11 +238,16 @@ public class StairGameTests : GameTest
         Engine.RunSeconds(0.5f);
         Assert.InRange(fading.transform.localScale.x, 1.9f, 2.1f);
         Assert.InRange(material.color.a, 0.45f, 0.55f);
+        gm.CreateFadingStair(Vector3.one);   // a second copy fades from full colour on its own material
+        var second = Pool<FadingStairController>("listFadingStairControl")[1].GetComponent<Renderer>().material;
+        Engine.Frame();
+        Assert.InRange(second.color.a, 0.95f, 1f);
+        Assert.InRange(material.color.a, 0.4f, 0.5f);
         Engine.RunSeconds(0.6f);
         Assert.False(fading.gameObject.activeSelf);
         Assert.Equal(0f, material.color.a);
         gm.CreateFadingStair(Vector3.zero);
-        Assert.Same(fading, Pool<FadingStairController>("listFadingStairControl").Single());
+        Assert.Same(fading, Pool<FadingStairController>("listFadingStairControl")[0]);
         Assert.InRange(fading.transform.localScale.x, 1f, 1.1f);
 
         var stair = Stairs().Last();

@@ -78,7 +78,16 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public Material material { get; set; }
+        Material shared;
+        [NonSerialized] bool copied;
+        /// <summary>The material as assigned, shared with every renderer that has it (a prefab's copies too).</summary>
+        public Material sharedMaterial { get => shared; set { shared = value; copied = false; } }
+        /// <summary>As in Unity: the first read gives this renderer its own copy of its shared material, kept from then on.</summary>
+        public Material material
+        {
+            get { if (!copied && shared != null) { shared = new Material { color = shared.color }; copied = true; } return shared; }
+            set => sharedMaterial = value;
+        }
         /// <summary>The world box of the mesh on this object: its bounds scaled by the object's scale, around its position.</summary>
         public Bounds bounds
         {
