@@ -83,6 +83,8 @@ public class BackendJobTests : BackendTest
         Engine.Click(splash.ShowImg.gameObject);
         Assert.Equal("https://appmarket.example/game", Engine.OpenedURLs.Single());
         Assert.Equal(2, ended);
+        Engine.RunFrames(2);
+        Assert.True(splash == null);
         splash = Splash("game", () => ended++);
         Assert.True(Until(() => splash.page.transform.localPosition == Vector3.zero));
         Engine.Click(splash.transform.Find("Page/SkipBtn").gameObject);
