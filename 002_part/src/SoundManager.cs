@@ -3,7 +3,7 @@ using UnityEngine;
 namespace BeltezaGames
 {
     /// <summary>
-    /// Plays music on an AudioSource of this object, added when missing
+    /// Plays music on the AudioSource of this object
     /// </summary>
     public class SoundManager : MonoBehaviour
     {
@@ -19,11 +19,7 @@ namespace BeltezaGames
         /// </summary>
         public void PlayMusic(AudioClip clip, bool loop)
         {
-            if (musicSource == null)
-            {
-                musicSource = GetComponent<AudioSource>();
-                if (musicSource == null) musicSource = gameObject.AddComponent<AudioSource>();
-            }
+            if (musicSource == null) musicSource = GetComponent<AudioSource>();
             musicSource.clip = clip;
             musicSource.loop = loop;
             musicSource.Play();

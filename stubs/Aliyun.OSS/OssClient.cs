@@ -4,9 +4,9 @@ using System.Text;
 
 namespace Aliyun.OSS;
 
-public sealed class PutObjectResult { public string ETag { get; set; } }
+public sealed class PutObjectResult { }
 
-public sealed class ObjectMetadata { public long ContentLength { get; set; } }
+public sealed class ObjectMetadata { }
 
 public class OssClient
 {
@@ -32,13 +32,11 @@ public class OssClient
 
     public PutObjectResult PutObject(string bucketName, string key, Stream content)
     {
-        using var ms = new MemoryStream();
-        content.CopyTo(ms);
-        var bytes = ms.ToArray();
         var path = PathOf(bucketName, key);
         Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllBytes(path, bytes);
-        return new PutObjectResult { ETag = Convert.ToHexString(MD5.HashData(bytes)) };
+        using var file = File.Create(path);
+        content.CopyTo(file);
+        return new PutObjectResult();
     }
 
     public Uri GeneratePresignedUri(string bucketName, string key, DateTime expiration)
@@ -53,8 +51,8 @@ public class OssClient
 
     public ObjectMetadata GetObjectMetadata(string bucketName, string key)
     {
-        var file = new FileInfo(PathOf(bucketName, key));
-        if (!file.Exists) throw new FileNotFoundException($"object {bucketName}/{key} does not exist", file.FullName);
-        return new ObjectMetadata { ContentLength = file.Length };
+        var path = PathOf(bucketName, key);
+        if (!File.Exists(path)) throw new FileNotFoundException($"object {bucketName}/{key} does not exist", path);
+        return new ObjectMetadata();
     }
 }
