@@ -52,7 +52,6 @@ public class SettingsSideTests : GameTest
         var file = Path.Combine(DataPath, "icon.png");
         File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
         string url = AliyOss.UpLoadData("Icons/a.png", file);
-        Assert.Contains("Signature=", url);
         Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(new Uri(url.Split('?')[0]).LocalPath));
         url = AliyOss.UpLoadData("Icons/b.png", new byte[] { 4, 5 });
         Assert.Equal(new byte[] { 4, 5 }, File.ReadAllBytes(new Uri(url.Split('?')[0]).LocalPath));

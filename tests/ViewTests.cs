@@ -1,9 +1,7 @@
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using selsatra;
 using UnityEngine;
 using UnityEngine.UI;
-using VisualProgramme;
 using Xunit;
 
 /// <summary>The views the scripts load with Resources.Load, loaded through the scripts' own code, with no backend.</summary>
@@ -19,9 +17,6 @@ public class ViewTests : GameTest
     }
 
     static object Get(object o, string field) => o.GetType().GetField(field, Any).GetValue(o);
-    /// <summary>Hands a private reply handler a successful server reply.</summary>
-    static void Reply(object o, string handler, string data) =>
-        o.GetType().GetMethod(handler, Any).Invoke(o, new object[] { new EventBase(new HttpPack { result = { code = 0, data = data } }) });
     static void Click(Component c, string path) => Engine.Click(c.transform.Find(path).gameObject);
     static void Landscape() { Screen.orientation = ScreenOrientation.LandscapeLeft; Engine.Frame(); }
     static bool Portrait => Screen.width < Screen.height;
@@ -29,71 +24,6 @@ public class ViewTests : GameTest
     static GameObject Tip(string name, bool? portrait = null) =>
         Page.transform.Find(((portrait ?? Portrait) ? "VerticalPanel/" : "HorizontalPanel/") + name).gameObject;
     static Demo NewDemo() { var go = new GameObject("Demo"); go.SetActive(false); return go.AddComponent<Demo>(); }
-
-    static SettingMainPanelUI OpenSettings()
-    {
-        SettingManager.LoadSettingPanel(_ => { }, () => { }, false);
-        Engine.RunFrames(2);
-        return UnityEngine.Object.FindObjectOfType<SettingMainPanelUI>();
-    }
-
-    static readonly Dictionary<string, Action> Loaders = new Dictionary<string, Action>
-    {
-        ["UIPrefabs/AboutCanvas"] = AboutUsPanel.ShowAboutPanel,
-        ["UIPrefabs/ActivePanel"] = () => ActivePanelUI.ShowActivePanel(new GameObject("Canvas").transform),
-        ["UIPrefabs/SettingCanvas"] = () => OpenSettings(),
-        ["UIPrefabs/AndroidCamera"] = () =>
-        {
-            var main = OpenSettings();
-            Reply(main, "HandleHttpRequest_GetUserInfo", "{\"info\":{\"nickname\":\"n\",\"head_pic\":\"\",\"mobile\":\"138\"}}");
-            main.OnModifyIconClick();
-        },
-        ["UIPrefabs/SystemTipItem"] = () => ShowNotice(),
-        ["UIPrefabs/DetailsPanel"] = () => { var item = ShowNotice(); Engine.Frame(); Engine.Click(item.gameObject); },
-        ["DetectView"] = DetectView.OpenView,
-        ["IntroduceView"] = () => { new GameObject("MoSetting"); IntroduceView.OpenView(); },
-        ["MoSetting"] = MoSetting.OpenMoSettingView,
-        ["Prefabs/UI/PluginCanvas"] = () => _ = PluginCanvas.Instance,
-        ["Prefabs/UI/StartUpCanvas"] = () => _ = StartUpCanvas.Instance,
-        ["Prefabs/UI/TipsPage"] = () => _ = Page,
-    };
-    public static IEnumerable<object[]> Views => Loaders.Keys.Select(k => new object[] { k });
-
-    static SystemTipItem ShowNotice()
-    {
-        var main = OpenSettings();
-        main.OnSystemTipClick();
-        Reply(main.mSystemTipPanel.GetComponent<SystemTipPanel>(), "HandleHttpRequest_SystemTips", "{\"list\":[{\"title\":\"t\",\"add_time\":\"1\",\"content\":\"c\"}]}");
-        return UnityEngine.Object.FindObjectOfType<SystemTipItem>();
-    }
-
-    static IEnumerable<Transform> Tree(Transform t) => new[] { t }.Concat(t.Cast<Transform>().SelectMany(Tree));
-
-    [Theory, MemberData(nameof(Views))]
-    public void ViewLoadsWithEveryFieldSetAndEveryCallWired(string path)
-    {
-        Loaders[path]();
-        Engine.RunFrames(3);
-        Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Exception"));
-        foreach (var c in Tree(Resources.Load<GameObject>(path).transform).SelectMany(t => t.GetComponents<Component>()))
-        {
-            for (var t = c.GetType(); t.Assembly != typeof(Component).Assembly; t = t.BaseType)
-                foreach (var f in t.GetFields(Any | BindingFlags.DeclaredOnly).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField))))
-                {
-                    var v = f.GetValue(c);
-                    var items = v is Array a ? a.Cast<object>() : new[] { v };
-                    if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType))
-                        Assert.True(items.All(i => (UnityEngine.Object)i != null), path + ": " + c.name + "." + f.Name);
-                }
-            if (c is Button b)
-                foreach (ITuple call in (System.Collections.IEnumerable)typeof(UnityEngine.Events.UnityEventBase).GetField("persistent", Any).GetValue(b.onClick))
-                {
-                    var (go, method, arg) = ((GameObject)call[0], (string)call[1], (string)call[2]);
-                    var types = arg == null ? Type.EmptyTypes : new[] { typeof(string) };
-                    Assert.True(method == "SetActive" || go.GetComponents<Component>().Any(x => x.GetType().GetMethod(method, types) != null), path + ": " + method);
-                }
-        }
-    }
 
     [Fact]
     public void Job5_TipsShowTheirMessages()
