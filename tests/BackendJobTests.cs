@@ -19,6 +19,9 @@ public class BackendJobTests : BackendTest
         SettingData.mInfo = null;
         new GameObject("InitSetting").AddComponent<InitSetting>();
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "L2Choose", 15));
+        Engine.RunSeconds(1.1f);   // the 3D display SDK is set up once, a second after the splash
+        Assert.Single(AndroidDevice.Calls, c => c.Contains(".s3dLoad("));
+        Assert.Single(AndroidDevice.Calls, c => c.Contains(".createGameApi("));
         Assert.Equal("阶梯跑酷", StringEnum.appDisplayName);
         Assert.Contains(Engine.Logs, l => l.Contains("\"active\":\"0\""));
         Assert.Equal(StringEnum.token, SettingData.mInfo.token);
@@ -272,7 +275,12 @@ public class BackendJobTests : BackendTest
         var tip = main.mSUM.mTip;
         Assert.True(Until(() => main.mUserName.text == Account && main.mUserIcon.sprite != null));
         main.OnModifyInfoClick();
-        Assert.Equal(Account, main.mNameIF.GetComponentInChildren<Text>().text);
+        Assert.Equal(Account, main.mNameIF.text);
+        main.OnSaveInfoClick();   // saved untouched: the shown name is sent back
+        Assert.True(Until(() => tip.mText.text == "修改成功" && !main.mModifyInfoPanel.activeSelf));
+        Assert.Equal(Account, main.mUserName.text);
+        main.OnModifyInfoClick();
+        main.mNameIF.text = "";
         main.OnSaveInfoClick();
         Assert.True(Until(() => tip.mText.text == "昵称不能为空"));
         main.mNameIF.text = "Climber";
@@ -311,12 +319,24 @@ public class BackendJobTests : BackendTest
         Environment.SetEnvironmentVariable("UNITY_PHOTO", photo);
         Restart("1.0", Engine.Backend);
         var main = SettingsCanvas().GetComponentInChildren<SettingMainPanelUI>();
+        main.OnModifyIconClick();   // before the user info arrives nothing opens
+        Assert.Null(main.mSUM.GetComponentInChildren<AndroidCamera>());
         Assert.True(Until(() => main.mUserIcon.sprite != null));
         main.OnModifyInfoClick();
         main.OnModifyIconClick();
         var camera = main.mSUM.GetComponentInChildren<AndroidCamera>();
         Assert.True(Until(() => camera.mCutImage.gameObject.activeSelf && camera.mCutImage.sprite != null));
         Assert.Equal(new Vector2(2020, 1010), camera.mCutPicTran.sizeDelta);
+
+        var oss = Environment.GetEnvironmentVariable("OSS_FOLDER");
+        var before = server.AccountState(Account).HeadPic;
+        File.WriteAllText(Path.Combine(DataPath, "file"), "");
+        Environment.SetEnvironmentVariable("OSS_FOLDER", Path.Combine(DataPath, "file"));   // the store fails
+        camera.OnOkSelectClick();
+        Engine.RunSeconds(1);
+        Assert.False(camera == null || camera.mLoad.activeSelf);
+        Assert.Equal(before, server.AccountState(Account).HeadPic);
+        Environment.SetEnvironmentVariable("OSS_FOLDER", oss);
         camera.OnOkSelectClick();
         Assert.True(Until(() => camera == null));
         Assert.Equal(1010f, main.mIconImage.sprite.rect.width);

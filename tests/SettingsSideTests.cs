@@ -18,6 +18,7 @@ public class SettingsSideTests : GameTest
     [Fact]
     public void ModeToggleRestoresStoredModeAndAsksActivationOnlyFor3D()
     {
+        SetStatic(typeof(Heaven_Stair.UIManager), "MoveDown", null);
         PlayerPrefs.SetInt(Wait2LoadLobby.IS3DKEY, 1);
         var top = UI("Top");
         var go = UI("Toggle", top.transform, typeof(Image), typeof(Button));
@@ -44,6 +45,14 @@ public class SettingsSideTests : GameTest
         Assert.True(label.activeSelf);
         Engine.RunSeconds(0.2f);
         Assert.False(label.activeSelf);
+
+        go.SetActive(false);   // enabled again, the game's MoveDown event still moves the parent once
+        go.SetActive(true);
+        var moveDown = typeof(Heaven_Stair.UIManager).GetField("MoveDown", BindingFlags.Static | BindingFlags.NonPublic);
+        ((Action<bool>)moveDown.GetValue(null))(true);
+        Assert.Equal(-160f, top.transform.position.y);
+        UnityEngine.Object.DestroyImmediate(go);
+        Assert.Null(moveDown.GetValue(null));
     }
 
     [Fact]
@@ -173,7 +182,7 @@ public class SettingsSideTests : GameTest
         Engine.Click(exit.gameObject);
         Engine.Click(quit.gameObject);
         Assert.True(Engine.QuitRequested);
-        Assert.Contains(Engine.Logs, l => l.Contains("DivideByZeroException"));
+        Assert.DoesNotContain(Engine.Logs, l => l.Contains("Exception"));
     }
 
     [Fact]
@@ -279,6 +288,13 @@ public class SettingsSideTests : GameTest
             Engine.RunFrames(3);
             Assert.True(intro.IsPlaying());
             Assert.NotNull(intro.image.texture);
+            if (!stored)
+            {
+                intro.PauseVideos();   // a paused video is not over
+                Engine.RunSeconds(1.1f);
+                Assert.NotEqual("L2Choose", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                intro.ContinueVideos();
+            }
             Engine.RunSeconds(1.1f);
             Assert.Equal(stored ? "" : "L2Choose", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Equal(stored ? 2 : -1, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);

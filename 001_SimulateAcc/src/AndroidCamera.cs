@@ -95,8 +95,13 @@ public class AndroidCamera : MonoBehaviour
         mMask.SetActive(true);
         mLoad.SetActive(true);
         string url = AliyOss.UpLoadData("DismantlingArt/Icons/" + mUserID + ".png", bytes);
-        // The signed query string is dropped so only the object address is stored. A failed upload
-        // gives an empty string, and that is still sent.
+        // A failed upload gives an empty string: nothing is sent and the panel stays open.
+        if (string.IsNullOrEmpty(url))
+        {
+            mLoad.SetActive(false);
+            yield break;
+        }
+        // The signed query string is dropped so only the object address is stored.
         url = url.Split('?')[0];
         SettingHttpRequest.Instance.ModifyIcon(HandleHttpRequest_ModifyIcon, url);
         mSprite= Sprite.Create(result, new Rect(0, 0, result.width, result.height), new Vector2(0.5f, 0.5f));

@@ -9,9 +9,6 @@ public class ExitGame : MonoBehaviour
         GetComponent<Button>().onClick.AddListener(() =>
         {
             Application.Quit();
-			int xx = 0;
-			int xx1 = 4 / xx;
-			GameObject gg = GameObject.Find(null);
         });
     }
 

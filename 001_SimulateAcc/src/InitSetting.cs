@@ -22,7 +22,8 @@ public class InitSetting : MonoBehaviour
 
     async void IsActive()
     {
-        StartCoroutine(InitSDK());
+        // Started on the network host, which outlives the scene load below; this object does not.
+        selsatra.NetworkManager.Instance.StartCoroutine(InitSDK());
 
         //测试是否激活
         Debug.Log("是否激活：");
@@ -40,7 +41,6 @@ public class InitSetting : MonoBehaviour
 
         // Resets timeScale in case an earlier settings panel left the game paused.
         Time.timeScale = 1;
-        StartCoroutine(InitSDK());
     }
 
     /// <summary>
@@ -61,9 +61,6 @@ public class InitSetting : MonoBehaviour
 
         AndroidJavaClass ajcs3D = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jos2 = ajcs3D.GetStatic<AndroidJavaObject>("currentActivity");
-        // The load and create steps are repeated here on the same activity object.
-        ajcs3Df.CallStatic("s3dLoad", jos);
-        ajcs3Df.Call("createGameApi", jos);
     }
     /// <summary>
     /// Loads the scene at build index 2, so the build order must keep the main scene in that slot.

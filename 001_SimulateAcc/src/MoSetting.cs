@@ -175,17 +175,20 @@ public class MoSetting : MonoBehaviour
         });
     }
     /// <summary>
-    /// Posts an empty form to get the support link. A non-"0" code does nothing.
+    /// Posts an empty form to get the support link. A failed request or a non-"0" code does nothing.
     /// </summary>
     IEnumerator StartCore()
     {
         WWWForm form = new WWWForm();
-        UnityWebRequest request = UnityWebRequest.Post(url, form);
+        using UnityWebRequest request = UnityWebRequest.Post(url, form);
         request.downloadHandler = new DownloadHandlerBuffer();
         yield return request.SendWebRequest();
         Debug.Log("request.downloadHandler.text" + request.downloadHandler.text);
-        // Parses the body even when the request failed, so an error reply can make the parse or
-        // the "code" lookup throw.
+        if (request.isHttpError || request.isNetworkError)
+        {
+            Debug.Log(request.error);
+            yield break;
+        }
         JsonData jsonObj = JsonMapper.ToObject(request.downloadHandler.text);
         string code = jsonObj["code"].ToString();
         if (code == "0")

@@ -53,7 +53,7 @@ public class SettingMainPanelUI : MonoBehaviour
     void RefreshUserInfo()
     {
         // Async; mUserInfo stays null until the reply arrives, so avatar change before then
-        // throws.
+        // does nothing.
         SettingHttpRequest.Instance.GetUserInfo(HandleHttpRequest_GetUserInfo);
     }
 
@@ -80,7 +80,7 @@ public class SettingMainPanelUI : MonoBehaviour
     {
         // Seeds the edit panel from what is shown, not from the server.
         mIconImage.sprite = mUserIcon.sprite;
-        mNameIF.transform.GetComponentInChildren<Text>().text = mUserName.text;
+        mNameIF.text = mUserName.text;
         mModifyInfoPanel.SetActive(true);
     }
 
@@ -95,8 +95,9 @@ public class SettingMainPanelUI : MonoBehaviour
     //点击改变头像
     public void OnModifyIconClick()
     {
-        // Camera prefab is parented to the settings canvas; it needs the mobile number, so user
-        // info must be loaded.
+        // Camera prefab is parented to the settings canvas; it needs the mobile number, so nothing
+        // opens until user info is loaded.
+        if (mUserInfo == null) return;
         GameObject cameraObj = Instantiate(Resources.Load("UIPrefabs/AndroidCamera") as GameObject, mSUM.transform);
         cameraObj.transform.localPosition = Vector3.zero;
         cameraObj.GetComponent<AndroidCamera>().Init(mIconImage, mUserInfo.info.mobile);
@@ -262,7 +263,7 @@ public class SettingMainPanelUI : MonoBehaviour
     IEnumerator DownSprite()
     {
         // Avatar URL comes from the reply; a null or empty head_pic makes the request fail.
-        UnityWebRequest wr = new UnityWebRequest(mUserInfo.info.head_pic);
+        using UnityWebRequest wr = new UnityWebRequest(mUserInfo.info.head_pic);
         DownloadHandlerTexture texDl = new DownloadHandlerTexture(true);
         wr.downloadHandler = texDl;
         //等待下载
@@ -271,8 +272,7 @@ public class SettingMainPanelUI : MonoBehaviour
         if (!wr.isNetworkError)//下载结果判定
         {
             //下载成功  
-            Texture2D t2d = new Texture2D(texDl.texture.width, texDl.texture.height);
-            t2d = texDl.texture;
+            Texture2D t2d = texDl.texture;
             // Sprite covers the whole texture with a centred pivot.
             Sprite sprite = Sprite.Create(t2d, new Rect(0, 0, t2d.width, t2d.height), new Vector2(0.5f, 0.5f));
             mUserIcon.sprite = sprite;

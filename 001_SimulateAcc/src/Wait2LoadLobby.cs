@@ -24,7 +24,7 @@ public class Wait2LoadLobby : MonoBehaviour
             Debug.Log(www.text);
 
             Info info=JsonConvert.DeserializeObject<Info>(www.text);
-            for (int i = 0; i < info.sProductNameList.Count; i++)
+            for (int i = 0; i < (info?.sProductNameList?.Count ?? 0); i++)
             {
                 Product3dInfo product3DInfo= info.sProductNameList[i];
                 // If several entries match, the last one decides.

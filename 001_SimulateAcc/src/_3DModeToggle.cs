@@ -90,6 +90,7 @@ public class _3DModeToggle : MonoBehaviour
     }
     private void OnDisable()
     {
+        Heaven_Stair.UIManager.MoveDown -= MoveDown;
         if (Is3DToggle)
         {
             // A listener is added on every enable, so they are removed here to stop duplicates.

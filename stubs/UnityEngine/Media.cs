@@ -177,15 +177,16 @@ namespace UnityEngine.Video
         public VideoAudioOutputMode audioOutputMode { get; set; }
         public bool playOnAwake { get; set; } = true;
         public RenderTexture targetTexture { get; set; }
-        [NonSerialized] bool preparing, prepared, playing, wantPlay;
+        [NonSerialized] bool preparing, prepared, playing, wantPlay, paused;
         [NonSerialized] double played;
         public bool isPrepared => prepared;
         public bool isPlaying => playing;
+        public bool isPaused => paused;
         public Texture texture => prepared ? (Texture)targetTexture ?? new RenderTexture(Screen.width, Screen.height, 0) : null;
 
         public void Prepare() { if (!prepared) preparing = true; }
-        public void Play() { Prepare(); wantPlay = true; if (prepared) playing = true; }
-        public void Pause() { wantPlay = playing = false; }
+        public void Play() { Prepare(); wantPlay = true; paused = false; if (prepared) playing = true; }
+        public void Pause() { wantPlay = playing = false; paused = true; }
         public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
 

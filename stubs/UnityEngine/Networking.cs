@@ -44,7 +44,7 @@ namespace UnityEngine.Networking
         public UnityWebRequest webRequest { get; internal set; }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
         static readonly List<Task> pending = new List<Task>();
@@ -72,6 +72,8 @@ namespace UnityEngine.Networking
             new UnityWebRequest(url, "POST", new DownloadHandlerBuffer(), new UploadHandlerRaw(form.data) { contentType = "application/x-www-form-urlencoded" });
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
+        /// <summary>No native buffers here; the reply stays readable, as the scripts read it before disposing.</summary>
+        public void Dispose() { }
 
         public bool isDone
         {

@@ -65,7 +65,7 @@ namespace SimulateAcc
                 {
                     form.AddField("system", "ios");
                 }
-                UnityWebRequest webRequest = UnityWebRequest.Post(URLFactory.getMoreAppURL(), form);
+                using UnityWebRequest webRequest = UnityWebRequest.Post(URLFactory.getMoreAppURL(), form);
                 yield return webRequest.SendWebRequest();
 
                 if (webRequest.isHttpError || webRequest.isNetworkError)
@@ -97,6 +97,10 @@ namespace SimulateAcc
                         callbackAction?.Invoke(new GetMoreAppURLRespone(false));
                         Debug.Log("URL is Click");
                     }
+                }
+                else
+                {
+                    callbackAction?.Invoke(new GetMoreAppURLRespone(false));
                 }
             }
         }
@@ -268,7 +272,7 @@ namespace SimulateAcc
         public static NetworkType networkType = NetworkType.Dev;
 
          static string getMoreURL = "https://appcommon.api.solnebex.com/api/more/app";
-        static string getMoreURL_dev = "https://appcommon.api.solnebex.com/api/more/app";
+        static string getMoreURL_dev = "https://appcommon.api.solnebex.net/api/more/app";
 
     }
 }
@@ -327,7 +331,7 @@ namespace SimulateAcc
             form1.AddField("project", "game");
             form1.AddField("password", acc);
 
-            UnityWebRequest webRequest = UnityWebRequest.Post(URLFactory.getlregisterURL(), form1);
+            using UnityWebRequest webRequest = UnityWebRequest.Post(URLFactory.getlregisterURL(), form1);
 
             yield return webRequest.SendWebRequest();
 
@@ -358,6 +362,11 @@ namespace SimulateAcc
                 //注册成功
                 callbackAction?.Invoke(new Respone(true, token));
             }
+            else
+            {
+                //注册失败
+                callbackAction?.Invoke(new Respone(false, token));
+            }
         }
 
 
@@ -374,7 +383,7 @@ namespace SimulateAcc
             Debug.Log(SystemInfo.deviceUniqueIdentifier);
             form1.AddField("project", "game");
             form1.AddField("password", psw);
-            UnityWebRequest webRequest = UnityWebRequest.Post(URLFactory.getLoginURL(), form1);
+            using UnityWebRequest webRequest = UnityWebRequest.Post(URLFactory.getLoginURL(), form1);
 
             yield return webRequest.SendWebRequest();
 
@@ -498,8 +507,8 @@ namespace SimpleUIFrame
             audioSource.Play();
 
             
-            //Wait until video is finished
-            while (videoPlayer.isPlaying)
+            //Wait until video is finished; a paused video has not finished
+            while (videoPlayer.isPlaying || videoPlayer.isPaused)
             {
                 yield return null;
             }
