@@ -108,6 +108,7 @@ public class BackendJobTests : BackendTest
         Engine.RunSeconds(6.5f);
         Assert.Equal(1, ended);
         Assert.True(Until(() => ended == 2, 1));
+        Assert.DoesNotContain(Engine.Logs, l => l.Contains("Exception"));
     }
 
     GameObject ChooserCanvas(out ChooseView view)

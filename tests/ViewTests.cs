@@ -48,6 +48,13 @@ public class ViewTests : GameTest
         demo.TipTest("AppUpdateTip");
         Assert.False(Tip("AppUpdateTip").activeSelf);
         Assert.Equal("无更新", Tip("FadeTip").GetComponent<FadeTip>().setText.text);
+
+        Environment.SetEnvironmentVariable("UNITY_PLATFORM", "IPhonePlayer");
+        Engine.Reset();
+        StringEnum.needUpdate = true;
+        NewDemo().TipTest("AppUpdateTip");
+        Engine.Click(Tip("AppUpdateTip/JumpBtn"));
+        Assert.Equal("https://www.baidu.com?1", Engine.OpenedURLs.Single());
     }
 
     [Fact]

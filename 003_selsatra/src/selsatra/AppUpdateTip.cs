@@ -43,8 +43,7 @@ namespace selsatra
         /// </summary>
         public void JumpBtnOnClick()
         {
-            // Always opens the Android address.
-            Application.OpenURL(StringURL.androidAppPath);
+            Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? StringURL.iosAppPath : StringURL.androidAppPath);
         }
     }
 }

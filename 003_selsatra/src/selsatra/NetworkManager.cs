@@ -29,7 +29,7 @@ namespace selsatra
 			form.AddField("version", Application.version);
 			form.AddField("project", StringEnum.projectName);
 			string link = StringURL.GetServerLink(StringURL.urlVersion);
-			UnityWebRequest webRequest = UnityWebRequest.Post(link, form);
+			using UnityWebRequest webRequest = UnityWebRequest.Post(link, form);
 			yield return webRequest.SendWebRequest();
 			if (webRequest.isHttpError || webRequest.isNetworkError)
 			{
@@ -83,11 +83,12 @@ namespace selsatra
 			WWWForm form = new WWWForm();
 			form.AddField("project", StringEnum.projectName);
 			string link = StringURL.GetServerLink(StringURL.urlStartup);
-			UnityWebRequest webRequest = UnityWebRequest.Post(link, form);
+			using UnityWebRequest webRequest = UnityWebRequest.Post(link, form);
 			yield return webRequest.SendWebRequest();
 			if (webRequest.isHttpError || webRequest.isNetworkError)
 			{
 				Debug.Log(webRequest.error);
+				yield break;
 			}
 			else
 			{
@@ -108,7 +109,7 @@ namespace selsatra
 
 					if (data.Img.Contains("jpg") || data.Img.Contains("png"))
 					{
-						UnityWebRequest texRequest = new UnityWebRequest(data.Img);
+						using UnityWebRequest texRequest = new UnityWebRequest(data.Img);
 						DownloadHandlerTexture tex = new DownloadHandlerTexture();
 						texRequest.downloadHandler = tex;
 						yield return texRequest.SendWebRequest();
@@ -233,7 +234,7 @@ namespace selsatra
 			form.AddField("page", "aboutPurchase");
 			form.AddField("time", time);
 			string link = StringURL.GetServerLink(StringURL.urlAddPage);
-			UnityWebRequest webRequest = UnityWebRequest.Post(link, form);
+			using UnityWebRequest webRequest = UnityWebRequest.Post(link, form);
 			webRequest.SetRequestHeader("Token", StringEnum.token);
 			yield return webRequest.SendWebRequest();
 			if (webRequest.isHttpError || webRequest.isNetworkError)
@@ -259,11 +260,12 @@ namespace selsatra
 		{
 			WWWForm form = new WWWForm();
 			string link = StringURL.GetServerLink(StringURL.urlGetDisplayName);
-			UnityWebRequest webRequest = UnityWebRequest.Post(link, form);
+			using UnityWebRequest webRequest = UnityWebRequest.Post(link, form);
 			yield return webRequest.SendWebRequest();
 			if (webRequest.isHttpError || webRequest.isNetworkError)
 			{
 				Debug.Log(webRequest.error);
+				yield break;
 			}
 			else
 			{
