@@ -585,7 +585,7 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// Each cycle picks a colour index different from the previous one. Because previousIndex
     /// starts at 0, the first target is never waterColors[0]. This requires at least two colours.
-    /// The state is checked only after a full fade of waterColorLerpTime seconds, not during it.
+    /// The state is checked on every frame of a fade, so a fade stops as soon as play stops.
     /// </summary>
     private IEnumerator ChangingWaterColor()
     {
@@ -602,7 +602,7 @@ public class GameManager : MonoBehaviour
             Color currentWaterColor = waterMaterial.color;
             Color targetWaterColor = waterColors[colorIndex];
             float timer = 0f;
-            while (timer < waterColorLerpTime)
+            while (timer < waterColorLerpTime && gameState == GameState.Playing)
             {
                 timer += Time.deltaTime;
                 // t can pass 1 on the last frame; Color.Lerp clamps it, so the final colour is
@@ -640,14 +640,14 @@ public class GameManager : MonoBehaviour
         while (activeObstacles.Count > 0)
         {
             int index = 0;
-            float minDistance = activeObstacles[index].transform.position.z;
-            for (int i = 1; i < activeObstacles.Count; i++)
+            float minDistance = float.MaxValue;
+            for (int i = 0; i < activeObstacles.Count; i++)
             {
                 // A viewport y at or below -0.1 means the object is under the bottom screen edge
                 // by more than a tenth of the screen height.
                 if (Camera.main.WorldToViewportPoint(activeObstacles[i].transform.position).y <= -0.1f)
                 {
-                    activeObstacles.Remove(activeObstacles[i]);
+                    activeObstacles.Remove(activeObstacles[i--]);
                     yield return null;
                 }
                 else if (activeObstacles[i].transform.position.z < minDistance)
@@ -656,6 +656,7 @@ public class GameManager : MonoBehaviour
                     index = i;
                 }
             }
+            if (activeObstacles.Count == 0) break;
             listResult.Add(activeObstacles[index]);
             activeObstacles.Remove(activeObstacles[index]);
             yield return null;
