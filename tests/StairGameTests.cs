@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Random = UnityEngine.Random;
 
-/// <summary>The stair game (002_part) on a scene built as the game's scene holds it.</summary>
+/// <summary>The stair game on a scene built as the game's scene holds it.</summary>
 public class StairGameTests : GameTest
 {
     GameManager gm;
