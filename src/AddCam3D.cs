@@ -8,7 +8,7 @@ public class AddCam3D : MonoBehaviour
     IEnumerator Start()
     {
         yield return new WaitForSeconds(1);
-        GameObject go = Instantiate(Cam3D) as GameObject;
+        Instantiate(Cam3D);
     }
 
     // Update is called once per frame

@@ -44,18 +44,18 @@ public class AndroidCamera : MonoBehaviour
         mCutImage.SetNativeSize();
         float picWidth;
         float picHeight;
-        // The shorter side of mCutPicTran becomes 1010 and the longer side keeps the ratio. For
+        // The shorter side of mCutPicTran becomes mPicSize and the longer side keeps the ratio. For
         // example, 2000x1000 becomes 2020x1010.
         if (mCutPicTran.sizeDelta.x > mCutPicTran.sizeDelta.y)
         {
-            picWidth = mCutPicTran.sizeDelta.x / mCutPicTran.sizeDelta.y * 1010;
-            picHeight = 1010;
+            picWidth = mCutPicTran.sizeDelta.x / mCutPicTran.sizeDelta.y * mPicSize;
+            picHeight = mPicSize;
             mCutPicTran.sizeDelta = new Vector2(picWidth, picHeight);
         }
         else
         {
-            picHeight = mCutPicTran.sizeDelta.y / mCutPicTran.sizeDelta.x * 1010;
-            picWidth = 1010;
+            picHeight = mCutPicTran.sizeDelta.y / mCutPicTran.sizeDelta.x * mPicSize;
+            picWidth = mPicSize;
             mCutPicTran.sizeDelta = new Vector2(picWidth, picHeight);
         }
         // The pinch-zoom pivot maths needs the displayed size.

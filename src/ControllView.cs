@@ -4,18 +4,18 @@ using UnityEngine.UI;
 
 public class ControllView : MonoBehaviour
 {
-    Toggle toggle;
-    Slider slider;
+    Toggle rotateToggle;
+    Slider distanceSlider;
     Slider ScaleSlider;
 
     public Vector3 nextPos;
     // Start is called before the first frame update
     void Start()
     {
-        toggle = transform.Find("Toggle").GetComponent<Toggle>();
-        toggle.onValueChanged.AddListener(OnValueChange);
-        slider = transform.Find("Slider").GetComponent<Slider>();
-        slider.onValueChanged.AddListener(OnDisChange);
+        rotateToggle = transform.Find("Toggle").GetComponent<Toggle>();
+        rotateToggle.onValueChanged.AddListener(OnRotateChange);
+        distanceSlider = transform.Find("Slider").GetComponent<Slider>();
+        distanceSlider.onValueChanged.AddListener(OnDistanceChange);
 
         ScaleSlider = transform.Find("ScaleSlider").GetComponent<Slider>();
         ScaleSlider.onValueChanged.AddListener(OnScaleChange);
@@ -37,7 +37,7 @@ public class ControllView : MonoBehaviour
     /// Only nextPos is computed here: value 0.5 gives a point 5 units ahead of the main camera. The
     /// car also gets all Rigidbody axes frozen.
     /// </summary>
-    private void OnDisChange(float value)
+    private void OnDistanceChange(float value)
     {
         if (SceneManager.GetSceneByName("Garage").isLoaded)
         {
@@ -54,7 +54,7 @@ public class ControllView : MonoBehaviour
     /// <summary>
     /// The toggle turns CarRotate on or off rather than moving the car itself.
     /// </summary>
-    private void OnValueChange(bool IsRotate)
+    private void OnRotateChange(bool IsRotate)
     {
         GameObject player = GameObject.FindGameObjectWithTag("Player");
         if (player)
@@ -70,9 +70,5 @@ public class ControllView : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (SceneManager.GetSceneByName("Garage").IsValid())
-        {
-            GameObject player = GameObject.FindGameObjectWithTag("Player");
-        }
     }
 }

@@ -10,12 +10,12 @@ public class DetailsPanel : MonoBehaviour
     public Text mName;
     public Text mContent;
 
-    SystemTipItme mInfo;
+    SystemTipData mInfo;
 
     /// <summary>
     /// Takes the fields as given; a null info throws here.
     /// </summary>
-    public void InitItem(SystemTipItme info)
+    public void InitItem(SystemTipData info)
     {
         mInfo = info;
         mTime.text = info.add_time;

@@ -9,7 +9,7 @@ public class InitSetting : MonoBehaviour
         // The network setup must come first, because the startup screen and the activation query
         // below depend on it.
         selsatra.SystemNetwork.Init("game", selsatra.NetworkType.Formal, default(Color));
-        selsatra.StartUpCanvas.Instance.ShowStartUp(IsActive);
+        selsatra.StartUpCanvas.Instance.ShowStartUp(OnStartUpEnd);
         selsatra.SystemNetwork.Get3DActive(null, isAct =>
         {
             Debug.Log("StringEnum.token" + selsatra.StringEnum.token);
@@ -20,7 +20,7 @@ public class InitSetting : MonoBehaviour
         });
     }
 
-    async void IsActive()
+    async void OnStartUpEnd()
     {
         // Started on the network host, which outlives the scene load below; this object does not.
         selsatra.NetworkManager.Instance.StartCoroutine(InitSDK());
@@ -52,15 +52,12 @@ public class InitSetting : MonoBehaviour
         yield return new WaitForSeconds(1);
 
         //创建3D对象
-        AndroidJavaObject ajcs3Df = new AndroidJavaObject("com.vstar3d.S3DApi.S3DApi");
-        AndroidJavaClass ajc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jos = ajc.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaObject s3dApi = new AndroidJavaObject("com.vstar3d.S3DApi.S3DApi");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-        ajcs3Df.CallStatic("s3dLoad", jos);
-        ajcs3Df.Call("createGameApi", jos);
-
-        AndroidJavaClass ajcs3D = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jos2 = ajcs3D.GetStatic<AndroidJavaObject>("currentActivity");
+        s3dApi.CallStatic("s3dLoad", activity);
+        s3dApi.Call("createGameApi", activity);
     }
     /// <summary>
     /// Loads the scene at build index 2, so the build order must keep the main scene in that slot.

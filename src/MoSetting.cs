@@ -43,7 +43,7 @@ public class MoSetting : MonoBehaviour
     public static GameObject mainGo;
     public static string AppName, IosURL, AndroidURL;
     static float lastTimeScale = 0;
-    GameObject isnewGo;
+    GameObject newGo;
     bool IsActive;
     //联系我们
     string url = "https://service.example/api/service/link";
@@ -89,8 +89,8 @@ public class MoSetting : MonoBehaviour
     void Awake()
     {
         // The "new" badge starts hidden and is shown only when an update is flagged.
-        isnewGo = transform.Find("new").gameObject;
-        isnewGo.SetActive(false);
+        newGo = transform.Find("new").gameObject;
+        newGo.SetActive(false);
 
     }
     // Start is called before the first frame update
@@ -111,7 +111,7 @@ public class MoSetting : MonoBehaviour
         });
         ContactBtn.onClick.AddListener(() =>
         {
-            StartCoroutine(StartCore());
+            StartCoroutine(OpenServiceLink());
         });
 
         GetMoreAppURLMgr.RegisterMoreIcon(more.gameObject);
@@ -135,7 +135,7 @@ public class MoSetting : MonoBehaviour
 
         if (selsatra.StringEnum.needUpdate)
         {
-            isnewGo.SetActive(true);
+            newGo.SetActive(true);
         }
         transform.Find("ver/VerBtn").GetComponent<Button>().onClick.AddListener(() =>
         {
@@ -177,7 +177,7 @@ public class MoSetting : MonoBehaviour
     /// <summary>
     /// Posts an empty form to get the support link. A failed request or a non-"0" code does nothing.
     /// </summary>
-    IEnumerator StartCore()
+    IEnumerator OpenServiceLink()
     {
         WWWForm form = new WWWForm();
         using UnityWebRequest request = UnityWebRequest.Post(url, form);
@@ -237,9 +237,9 @@ public class MoSetting : MonoBehaviour
         this.ver.text = ver;
     }
 
-    public void SetActState(string state1)
+    public void SetActState(string text)
     {
-        this.state.text = state1;
+        this.state.text = text;
     }
 
     // Update is called once per frame

@@ -115,7 +115,7 @@ public class SettingMainPanelUI : MonoBehaviour
     public void OnServiceClick()
     {
         // Needs InitSetting to have run so SettingData.mInfo is set.
-        Application.OpenURL("https://chat.95ykf.com/chat?comid=YOUR_COMPANY_ID&hidenav=true&history=true&wg=" + SettingData.mInfo.serviceID);
+        Application.OpenURL(SettingData.ServiceURL + SettingData.mInfo.serviceID);
     }
 
     //点击用户协议

@@ -14,7 +14,7 @@ public class SettingManager : MonoBehaviour
     public static bool IsHaveNewApp()
     {
         // Key value 0, or the key never set, means a new app link is still unvisited.
-        if(PlayerPrefs.GetInt("IsCanNewAPPKey") != 0)
+        if(PlayerPrefs.GetInt(SettingData.IsCanNewAPPKey) != 0)
         {
             return false;
         }

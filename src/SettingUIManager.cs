@@ -51,11 +51,11 @@ public class SettingUIManager : MonoBehaviour
         #region 版本检测
         // Shows the installed version at once; the server check may add an update hint later.
         mVersion.text = "v" + Application.version;
-        SettingHttpRequest.Instance.GetVersion(HandleHttpRequest_ShowAccountLogin, Application.version);
+        SettingHttpRequest.Instance.GetVersion(HandleHttpRequest_GetVersion, Application.version);
         #endregion
 
         #region 应用商城链接检测
-        if (PlayerPrefs.GetInt("IsCanNewAPPKey") == 0)
+        if (PlayerPrefs.GetInt(SettingData.IsCanNewAPPKey) == 0)
         {
             mNewMoreApp.SetActive(true);
         }
@@ -103,7 +103,7 @@ public class SettingUIManager : MonoBehaviour
     }
 
 
-    private void HandleHttpRequest_ShowAccountLogin(VisualProgramme.EventBase eb)
+    private void HandleHttpRequest_GetVersion(VisualProgramme.EventBase eb)
     {
         HttpPack result = (HttpPack)eb.eventValue;
         if (result.result.code == 0)
@@ -196,15 +196,15 @@ public class SettingUIManager : MonoBehaviour
     public void OnMoreAppClick()
     {
         //有新应用
-        if (PlayerPrefs.GetInt("IsCanNewAPPKey") == 0)
+        if (PlayerPrefs.GetInt(SettingData.IsCanNewAPPKey) == 0)
         {
-            Application.OpenURL(PlayerPrefs.GetString("NewAPPUrlKey"));
-            PlayerPrefs.SetInt("IsCanNewAPPKey", 1);
+            Application.OpenURL(PlayerPrefs.GetString(SettingData.NewAPPUrlKey));
+            PlayerPrefs.SetInt(SettingData.IsCanNewAPPKey, 1);
             mNewMoreApp.SetActive(false);
         }
         else//没有新应用
         {
-            Application.OpenURL("https://appmarket.app-platform.example/");
+            Application.OpenURL(SettingData.mMoreAPPUrl);
         }
     }
     #endregion

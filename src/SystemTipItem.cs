@@ -7,7 +7,7 @@ public class SystemTipItem : MonoBehaviour
     public Text mName;
     public Text mContent;
 
-    SystemTipItme mInfo;
+    SystemTipData mInfo;
     string mDetailsPath = "UIPrefabs/DetailsPanel";
 
     Transform mCanvas;
@@ -18,7 +18,7 @@ public class SystemTipItem : MonoBehaviour
         mCanvas = GameObject.Find("SettingCanvas(Clone)").transform;
     }
 
-    public void InitItem(SystemTipItme info)
+    public void InitItem(SystemTipData info)
     {
         mInfo = info;
         mTime.text = info.add_time;

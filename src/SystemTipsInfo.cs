@@ -5,13 +5,13 @@ using UnityEngine;
 /// </summary>
 public class SystemTipsInfo
 {
-    public SystemTipItme[] list;
+    public SystemTipData[] list;
 }
 
 /// <summary>
 /// Field names must match the JSON keys of each notice.
 /// </summary>
-public class SystemTipItme
+public class SystemTipData
 {
     public string title;
     public string add_time;//创建时间

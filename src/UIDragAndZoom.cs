@@ -27,7 +27,7 @@ public class UIDragAndZoom : MonoBehaviour, IPointerDownHandler
     /// </summary>
     private bool mIsCanDrag;
     private bool mIsSoSamll;
-    private Vector2 mFirstTouch = Vector2.zero;
+    private Vector2 mTouchCenter = Vector2.zero;
     private float mIamgeWidth;
     private float mIamgeHeight;
     private RectTransform mTransform;
@@ -75,7 +75,7 @@ public class UIDragAndZoom : MonoBehaviour, IPointerDownHandler
                     firstTouch = Input.touches[0].position;
                     secondTouch = Input.touches[1].position;
                     twoTouchDistance = Vector2.Distance(firstTouch, secondTouch);    //双指在屏幕上的距离
-                    mFirstTouch = (secondTouch + firstTouch) / 2;
+                    mTouchCenter = (secondTouch + firstTouch) / 2;
                     Vector3 imageOldScale = new Vector3(mTransform.localScale.x, mTransform.localScale.y, 1);
                     //计算缩放距离比例
                     float zoomScale = (twoTouchDistance - lastDistance) / 300f;
@@ -84,8 +84,8 @@ public class UIDragAndZoom : MonoBehaviour, IPointerDownHandler
                     // The pivot moves to the fingers' midpoint so the zoom centres there.
                     // localPosition shifts by the same amount so the image doesn't jump. Scale is
                     // uniform, so y also uses localScale.x.
-                    mTransform.pivot = new Vector2(((mFirstTouch.x - mTransform.position.x) / (mIamgeWidth * mTransform.localScale.x) + oldPviot.x),
-                        (mFirstTouch.y - mTransform.position.y) / (mIamgeHeight * mTransform.localScale.x) + oldPviot.y);
+                    mTransform.pivot = new Vector2(((mTouchCenter.x - mTransform.position.x) / (mIamgeWidth * mTransform.localScale.x) + oldPviot.x),
+                        (mTouchCenter.y - mTransform.position.y) / (mIamgeHeight * mTransform.localScale.x) + oldPviot.y);
                     mTransform.localPosition = new Vector2(mTransform.localPosition.x + (mTransform.pivot.x - oldPviot.x) * mIamgeWidth * mTransform.localScale.x,
                         mTransform.localPosition.y + (mTransform.pivot.y - oldPviot.y) * mIamgeHeight * mTransform.localScale.x);
                     mTransform.localScale = imageOldScale + disScale;

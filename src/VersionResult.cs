@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The update button only shows when verify is 1 and latest differs from the running version.
+/// JSON shape of the version reply; field names must match its keys. The settings canvas shows its update button
+/// only when verify is 1 and latest differs from the running version.
 /// </summary>
 public class VersionResult
 {

@@ -14,7 +14,7 @@ public class Wait2LoadLobby : MonoBehaviour
 
     private SimpleUIFrame.Ctrl_MovingCtrl mp4Player;
 
-    IEnumerator Get(string appName)
+    IEnumerator GetSwitchList(string appName)
     {
         WWW www = new WWW("http://config.example/Info/Inservice_info.txt");
         yield return www;
@@ -42,7 +42,7 @@ public class Wait2LoadLobby : MonoBehaviour
         string appName = GameData.GetAppName();
         // Analytics start only after the remote switch has been read, or after that read has
         // failed.
-        yield return Get(appName);
+        yield return GetSwitchList(appName);
 
         UmengGameExample.StartAdd();
     }

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// </summary>
 public class _3DModeToggle : MonoBehaviour
 {
-    private Button Is3DToggle;
+    private Button toggleButton;
     public static string IS3DKEY = "IS3DKEY";
     public Text text;
     private Sprite Sprite2D;
@@ -27,9 +27,9 @@ public class _3DModeToggle : MonoBehaviour
         tex2D = Resources.Load<Sprite>("2D");
         tex3D = Resources.Load<Sprite>("3D");
         StartCoroutine(Wait2Hide());
-        Is3DToggle = GetComponent<Button>();
+        toggleButton = GetComponent<Button>();
    
-        if (Is3DToggle)
+        if (toggleButton)
         {
             Loading.ShowLoading(true);
             Scene currentScene = SceneManager.GetActiveScene();
@@ -48,7 +48,7 @@ public class _3DModeToggle : MonoBehaviour
                     SDKController.Is3DMode = false;
                 }
             }
-            Is3DToggle.onClick.AddListener(() =>
+            toggleButton.onClick.AddListener(() =>
             {
                 // The new mode is the opposite of SDKController.Is3DMode, not of the sprite shown.
                 bool is3DMode = !SDKController.Is3DMode;
@@ -91,10 +91,10 @@ public class _3DModeToggle : MonoBehaviour
     private void OnDisable()
     {
         Heaven_Stair.UIManager.MoveDown -= MoveDown;
-        if (Is3DToggle)
+        if (toggleButton)
         {
             // A listener is added on every enable, so they are removed here to stop duplicates.
-            Is3DToggle.onClick.RemoveAllListeners();
+            toggleButton.onClick.RemoveAllListeners();
         }
     }
     // Start is called before the first frame update
@@ -108,16 +108,16 @@ public class _3DModeToggle : MonoBehaviour
     public static void MoveDown(bool isDown)
     {
         Debug.Log("move");
-        RectTransform transho = inst.transform.parent.gameObject.GetComponent<RectTransform>();
+        RectTransform parentRect = inst.transform.parent.gameObject.GetComponent<RectTransform>();
         Vector3 pos = inst.transform.parent.GetComponent<RectTransform>().position;
         if (isDown)
         {
-            transho.position = new Vector3(pos.x, pos.y - 80, pos.z);
+            parentRect.position = new Vector3(pos.x, pos.y - 80, pos.z);
             
         }
         else
         {
-            transho.position = new Vector3(pos.x, pos.y, pos.z);
+            parentRect.position = new Vector3(pos.x, pos.y, pos.z);
         }
     }
     public void SetIs3D(bool Is3D)
@@ -127,16 +127,16 @@ public class _3DModeToggle : MonoBehaviour
         {
             // Only MissingReferenceException, raised when the button's object is destroyed, is
             // caught and logged.
-            Image ima = Is3DToggle?.GetComponent<Image>();
+            Image image = toggleButton?.GetComponent<Image>();
             if (Is3D)
             {
-                ima.sprite = tex3D;
+                image.sprite = tex3D;
             }
             else
             {
-                ima.sprite = tex2D;
+                image.sprite = tex2D;
             }
-            ima.SetNativeSize();
+            image.SetNativeSize();
         }
         catch (MissingReferenceException missingreferenceexception)
         {

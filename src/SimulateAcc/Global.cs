@@ -26,7 +26,7 @@ namespace SimulateAcc
 
         void RequestURL()
         {
-            StartCoroutine(GetMoreAppURL1());
+            StartCoroutine(GetMoreAppURL());
         }
 
         static string offUrl = "https://appmarket.solnebex.net/";
@@ -45,7 +45,7 @@ namespace SimulateAcc
             inst.RequestURL();
         }
 
-        IEnumerator GetMoreAppURL1()
+        IEnumerator GetMoreAppURL()
         {
             // If a link is already known and not yet clicked, the badge answer is true with no
             // network call. Otherwise the server is asked again, even when the link is empty.
@@ -78,14 +78,14 @@ namespace SimulateAcc
                 {
                     Debug.Log(webRequest.downloadHandler.text);
                 }
-                JsonData JD = JsonMapper.ToObject(webRequest.downloadHandler.text);
+                JsonData jsonData = JsonMapper.ToObject(webRequest.downloadHandler.text);
 
-                if (JD["code"].ToString() == "0")
+                if (jsonData["code"].ToString() == "0")
                 {
 
                     // The stored link is replaced before the check, so the badge state always
                     // refers to the latest link from the server.
-                    currentURL = JD["data"]["link"].ToString();
+                    currentURL = jsonData["data"]["link"].ToString();
                     Debug.Log("currentURL" + currentURL);
                     if (CheckIsNewURL())
                     {
@@ -533,18 +533,12 @@ namespace SimpleUIFrame
 }
 namespace SimpleUIFrame
 {
-    public class ShowAccountResult
-    {
-        public int verify;
-
-        public string latest;
-    }
     public class VersionController : MonoBehaviour
     {
         public UnityEngine.UI.Text mNowVersion;
         public GameObject mUpdatePanel;
 
-        void HandleHttpRequest_ShowAccountLogin(EventBase eb)
+        void HandleHttpRequest_GetVersion(EventBase eb)
         {
             HttpPack pack = (HttpPack)eb.eventValue;
 
@@ -552,16 +546,16 @@ namespace SimpleUIFrame
             if (pack.result.code == 0)
             {
                 Debug.Log(pack.result.data);
-                ShowAccountResult vr = JsonMapper.ToObject<ShowAccountResult>(pack.result.data);
+                VersionResult version = JsonMapper.ToObject<VersionResult>(pack.result.data);
                 // This is an exact string comparison, not an ordering. Any server version
                 // differing from the app version, older or newer, counts as an update.
-                if (vr.latest != Application.version)
+                if (version.latest != Application.version)
                 {
                     // The prompt is shown at most 3 times per outdated version. The count is reset
                     // to 0 once the app matches the latest version.
                     if (PlayerPrefs.GetInt(DataManager.TipUpdateCount) < 3)
                     {
-                        mNowVersion.text = "v" + vr.latest;
+                        mNowVersion.text = "v" + version.latest;
                         //更新提示
                         StartCoroutine(ShowUpdatePanel());
 
@@ -602,7 +596,7 @@ namespace SimpleUIFrame
             // The project field identifies which app's latest version the server returns.
             data["project"] = SettingData.mUrlParameter;//bundle code
 
-            HttpHelper.Instance.HttpPost(HandleHttpRequest_ShowAccountLogin, "https://appcommon.api.solnebex.com/api/version/query", null, data.ToJson());
+            HttpHelper.Instance.HttpPost(HandleHttpRequest_GetVersion, "https://appcommon.api.solnebex.com/api/version/query", null, data.ToJson());
         }
 
 
