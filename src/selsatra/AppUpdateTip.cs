@@ -32,10 +32,8 @@ namespace selsatra
                 StringURL.androidAppPath = os[0].ToString();
                 StringURL.iosAppPath = os[1].ToString();
             }
-            string appname = StringEnum.appDisplayName;
-            string appversion = StringEnum.appVersion;
-            MainTxt.text = appname + "新版本来了\n更多精彩内容马上体验！";
-            VersionTxt.text = "v" + appversion;
+            MainTxt.text = StringEnum.appDisplayName + "新版本来了\n更多精彩内容马上体验！";
+            VersionTxt.text = "v" + StringEnum.appVersion;
         }
 
         /// <summary>

@@ -47,8 +47,7 @@ namespace selsatra
                 return;
             }
 
-            var st = os[0].ToString();
-            SetText(st);
+            SetText(os[0].ToString());
 
             mTimer = 0;
             var color = mImage.color;

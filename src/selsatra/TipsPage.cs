@@ -78,10 +78,10 @@ namespace selsatra
         {
             if (tip != null)
             {
-                TipsBase _s = tip.GetComponent<TipsBase>();
-                if (_s != null)
+                TipsBase tipsBase = tip.GetComponent<TipsBase>();
+                if (tipsBase != null)
                 {
-                    _s.Show(os);
+                    tipsBase.Show(os);
                 }
                 else
                 {
