@@ -204,9 +204,8 @@ public class GameManager : MonoBehaviour
     public void PrepareGame()
     {
         // The property setter raises GameStateChanged only when the value differs from the current
-        // state, so re-entering Prepare while already in Prepare notifies no one. The direct field
-        // write leaves the same value the setter stored.
-        GameState = GameState.Prepare; gameState = GameState.Prepare;
+        // state, so re-entering Prepare while already in Prepare notifies no one.
+        GameState = GameState.Prepare;
         ServicesManager.Instance.ScoreManager.Reset();
 
         // The stair size comes from the first stair's rendered bounds, so every stair prefab is
@@ -266,7 +265,7 @@ public class GameManager : MonoBehaviour
     {
         // Each call starts fresh copies of both coroutines. They keep running only while the state
         // is Playing and end by themselves at their next check after the state changes.
-        GameState = GameState.Playing; gameState = GameState.Playing;
+        GameState = GameState.Playing;
         StartBackgroundMusic(0.5f);
         StartCoroutine(IncreaseObstacleNumber());
         StartCoroutine(ChangingWaterColor());
@@ -277,7 +276,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void Revive()
     {
-        GameState = GameState.Revive; gameState = GameState.Revive;
+        GameState = GameState.Revive;
         StopBackgroundMusic(0.5f);
     }
 
@@ -286,7 +285,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void GameOver()
     {
-        GameState = GameState.GameOver; gameState = GameState.GameOver;
+        GameState = GameState.GameOver;
         StopBackgroundMusic(0.5f);
         Debug.Log("GameOver");
         // This is read by the next PrepareGame, which then starts play without waiting in Prepare.
@@ -573,10 +572,7 @@ public class GameManager : MonoBehaviour
     {
         while (gameState == GameState.Playing)
         {
-            int divisor = ServicesManager.Instance.ScoreManager.Score / scoreToIncreaseObstacle;
-            int total = minObstacleNumber;
-            for (int i = 0; i < divisor; i++) total++;
-            obstacleNumber = total;
+            obstacleNumber = minObstacleNumber + ServicesManager.Instance.ScoreManager.Score / scoreToIncreaseObstacle;
             if (obstacleNumber >= maxObstacleNumber) obstacleNumber = maxObstacleNumber;
             yield return null;
         }
@@ -614,7 +610,7 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    private IEnumerator PlayerParticle(ParticleSystem par)
+    private IEnumerator PlayParticle(ParticleSystem par)
     {
         par.Play();
         // The effect is deactivated after one start-lifetime in seconds, which is what returns it
@@ -1052,7 +1048,7 @@ public class GameManager : MonoBehaviour
         ParticleSystem par = GetCoinExplode();
         par.gameObject.SetActive(true);
         par.transform.position = worldPos;
-        StartCoroutine(PlayerParticle(par));
+        StartCoroutine(PlayParticle(par));
     }
 
     /// <summary>
@@ -1064,7 +1060,7 @@ public class GameManager : MonoBehaviour
         ParticleSystem par = GetMysteryExplode();
         par.gameObject.SetActive(true);
         par.transform.position = worldPos;
-        StartCoroutine(PlayerParticle(par));
+        StartCoroutine(PlayParticle(par));
     }
 
     /// <summary>
@@ -1079,7 +1075,7 @@ public class GameManager : MonoBehaviour
         // Only this effect gets a fixed rotation. Since the same pooled instances are always used
         // for it, every reuse keeps it.
         par.transform.eulerAngles = new Vector3(270, 0, 0);
-        StartCoroutine(PlayerParticle(par));
+        StartCoroutine(PlayParticle(par));
     }
 
     /// <summary>
@@ -1091,7 +1087,7 @@ public class GameManager : MonoBehaviour
         ParticleSystem par = GetHeartExplode();
         par.gameObject.SetActive(true);
         par.transform.position = worldPos;
-        StartCoroutine(PlayerParticle(par));
+        StartCoroutine(PlayParticle(par));
     }
 
     /// <summary>
@@ -1103,7 +1099,7 @@ public class GameManager : MonoBehaviour
         ParticleSystem par = GetMagnetExplode();
         par.gameObject.SetActive(true);
         par.transform.position = worldPos;
-        StartCoroutine(PlayerParticle(par));
+        StartCoroutine(PlayParticle(par));
     }
 
     /// <summary>
@@ -1115,7 +1111,7 @@ public class GameManager : MonoBehaviour
         ParticleSystem par = GetCubeExplode();
         par.gameObject.SetActive(true);
         par.transform.position = worldPos;
-        StartCoroutine(PlayerParticle(par));
+        StartCoroutine(PlayParticle(par));
     }
 
     /// <summary>
