@@ -5,7 +5,8 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 
-/// <summary>Jobs of the settings side that need neither views nor the backend: 8, 17, 19, 21 to 25.</summary>
+/// <summary>The settings side's scripts that need neither views nor the backend: privacy consent, 2D/3D toggle, intro
+/// video, OSS upload, pinch zoom, garage controls, exit buttons and the small helpers.</summary>
 public class SettingsSideTests : GameTest
 {
     static GameObject UI(string name, Transform parent = null, params Type[] components)

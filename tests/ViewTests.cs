@@ -26,7 +26,7 @@ public class ViewTests : GameTest
     static Demo NewDemo() { var go = new GameObject("Demo"); go.SetActive(false); return go.AddComponent<Demo>(); }
 
     [Fact]
-    public void Job5_TipsShowTheirMessages()
+    public void TipsShowTheirMessages()
     {
         var demo = NewDemo();
         demo.TipTest("FadeTip");
@@ -58,7 +58,7 @@ public class ViewTests : GameTest
     }
 
     [Fact]
-    public void Job5_3DActivityTurnsToPortraitAndBack()
+    public void ActivityTipTurnsToPortraitAndBack()
     {
         Landscape();
         NewDemo().TipTest("Is3DActiveTip");
@@ -75,7 +75,7 @@ public class ViewTests : GameTest
     }
 
     [Fact]
-    public void Job6_PluginCanvasScalesTurnsAndGetsTheDevice()
+    public void PluginCanvasScalesTurnsAndGetsTheDevice()
     {
         var canvas = PluginCanvas.Instance;
         Assert.Equal(0, canvas.scaler.matchWidthOrHeight);
@@ -91,7 +91,7 @@ public class ViewTests : GameTest
     }
 
     [Fact]
-    public void Job15_AboutPanelTurnsToPortraitAndCountsTime()
+    public void AboutPanelTurnsToPortraitAndCountsTime()
     {
         Landscape();
         SettingData.mInfo = null;   // no network at boot, so the settings were never set up
@@ -108,7 +108,7 @@ public class ViewTests : GameTest
     }
 
     [Fact]
-    public void Job16_ActivationPromptsOpenAndClose()
+    public void ActivationPromptsOpenAndClose()
     {
         new GameObject("Canvas").AddComponent<Canvas>();
         MoSetting.ShowActivePanel();
@@ -142,7 +142,7 @@ public class ViewTests : GameTest
     }
 
     [Fact]
-    public void Rule_TipPanelFollowsTheScreen_PlainTipIsOnlyActivated()
+    public void TipPanelFollowsTheScreenAndAPlainTipIsOnlyActivated()
     {
         Page.SetCommomTip(TipType.Sure3D, "ignored");
         Assert.True(Tip("Sure3DTip", true).activeSelf);
@@ -154,7 +154,7 @@ public class ViewTests : GameTest
     }
 
     [Fact]
-    public void Rule_FadeTipShowsFadesAndHidesOnUnscaledTime()
+    public void FadeTipShowsFadesAndHidesOnUnscaledTime()
     {
         Time.timeScale = 0;
         Page.SetCommomTip(TipType.Fade, "hi");
@@ -169,7 +169,7 @@ public class ViewTests : GameTest
     }
 
     [Fact]
-    public void Rule_AboutPanelKeepsPortraitWhenOpenedInPortrait()
+    public void AboutPanelKeepsPortraitWhenOpenedInPortrait()
     {
         AboutUsPanel.ShowAboutPanel();
         Engine.Frame();

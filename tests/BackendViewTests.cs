@@ -6,8 +6,9 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs that load views and talk to the backend stand-in: 1, 2, 3, 7, 10 to 14.</summary>
-public class BackendJobTests : BackendTest
+/// <summary>Boot, network init, splash, chooser, quick settings, settings canvas, profile, avatar and notices: they load
+/// views and talk to the backend stand-in.</summary>
+public class BackendViewTests : BackendTest
 {
     static bool Until(Func<bool> condition, float seconds = 5) => Engine.RunUntil(condition, seconds);
     static GameObject Find(string path) => GameObject.Find(path);
