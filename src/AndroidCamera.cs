@@ -108,11 +108,11 @@ public class AndroidCamera : MonoBehaviour
     }
     private void HandleHttpRequest_ModifyIcon(EventBase eb)
     {
-        HttpPack ht = (HttpPack)eb.eventValue;
+        HttpPack pack = (HttpPack)eb.eventValue;
         mLoad.SetActive(false);
         // The icon is replaced and the panel closed only on code 0. Otherwise the panel stays open
         // with loading hidden.
-        if (ht.result.code == 0)
+        if (pack.result.code == 0)
         {
             mIcon.sprite= mSprite;
             Destroy(gameObject);

@@ -32,9 +32,6 @@ public class ChooseView : MonoBehaviour
             AboutUsPanel.ShowAboutPanel();
         });
 
-        Text _2dText = _2dBtn.transform.Find("mo").GetComponent<Text>();
-        Text _3dText = _3dBtn.transform.Find("mo").GetComponent<Text>();
-
 
         _3dBtn.onClick.AddListener(() =>
         {

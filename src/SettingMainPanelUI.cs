@@ -98,7 +98,7 @@ public class SettingMainPanelUI : MonoBehaviour
         // Camera prefab is parented to the settings canvas; it needs the mobile number, so nothing
         // opens until user info is loaded.
         if (mUserInfo == null) return;
-        GameObject cameraObj = Instantiate(Resources.Load("UIPrefabs/AndroidCamera") as GameObject, mSUM.transform);
+        GameObject cameraObj = Instantiate(Resources.Load(AndroidCamera.ANDROIDCAMERA_PATH) as GameObject, mSUM.transform);
         cameraObj.transform.localPosition = Vector3.zero;
         cameraObj.GetComponent<AndroidCamera>().Init(mIconImage, mUserInfo.info.mobile);
     }
